@@ -1,0 +1,6 @@
+namespace ZalviRen.VLP.Bluetooth {
+    /// <summary>
+    /// Raised once per recognized advertisement during a scan.
+    /// </summary>
+    public delegate void DeviceDiscovered(IDevice device);
+}

@@ -1,0 +1,6 @@
+namespace ZalviRen.VLP.Bluetooth {
+    /// <summary>
+    /// Delivers decrypted notification data.
+    /// </summary>
+    public delegate void ValueUpdatedEvent(ValueUpdatedEventArgs args);
+}

@@ -1,0 +1,32 @@
+using System.Runtime.CompilerServices;
+using ZalviRen.VLP.Utils;
+using Xamarin.Forms;
+
+namespace ZalviRen.VLP.Controls
+{
+    internal class AnimatedLabel : Label, AnimatedView
+    {
+        /// <summary>
+        /// These properties start as Enabled and visible, and they bind two-way.
+        /// </summary>
+        public static readonly BindableProperty StateProperty = AnimatedContentViewHelper.CreateStateProperty<AnimatedLabel>();
+        public static readonly BindableProperty StateVisibleProperty = AnimatedContentViewHelper.CreateStateVisibleProperty<AnimatedLabel>();
+
+        /// <summary>
+        /// A dimmed label is fully transparent.
+        /// </summary>
+        public double OpacityDisabled => 0;
+
+        public ViewState State
+        {
+            get { return (ViewState)GetValue(StateProperty); }
+            set { SetValue(StateProperty, value); }
+        }
+
+        public bool StateVisible
+        {
+            get { return (bool)GetValue(StateVisibleProperty); }
+            set { SetValue(StateVisibleProperty, value); }
+        }
+    }
+}

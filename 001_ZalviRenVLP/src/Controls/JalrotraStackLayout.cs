@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace ZalviRen.VLP.Controls
+{
+    public class JalrotraStackLayout : StackLayout
+    {
+        public JalrotraStackLayout()
+        {
+            // The cast throws when the app resources have no WindowBackground entry or it is not a
+            // Color.
+            BackgroundColor = (Color)Xamarin.Forms.Application.Current.Resources["WindowBackground"];
+        }
+    }
+}

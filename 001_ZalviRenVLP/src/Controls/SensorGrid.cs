@@ -1,0 +1,31 @@
+using Xamarin.Forms;
+using ZalviRen.VLP.Models;
+
+namespace ZalviRen.VLP.Controls {
+	public class SensorGrid : Grid {
+
+        public UIReorderElement Item
+        {
+            get { return (UIReorderElement)GetValue(ItemProperty); }
+            set { SetValue(ItemProperty, value); }
+        }
+        public static BindableProperty ItemProperty = BindableProperty.Create(
+            "Item", typeof(UIReorderElement), typeof(SensorGrid), null, BindingMode.TwoWay, null, OnItemChanged);
+
+        private static void OnItemChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            UIReorderElement item = (UIReorderElement)newValue;
+            SensorGrid grid = (SensorGrid)bindable;
+            // The lookup runs once and is cached. A child named reorderingControls must be in the
+            // name scope before Item is first set.
+            if (grid.reorderingControls == null)
+            {
+                grid.reorderingControls = grid.FindByName<ReorderingControls>("reorderingControls");
+            }
+            // A null Item is forwarded unchanged.
+            grid.reorderingControls.Item = item;
+        }
+
+        private ReorderingControls reorderingControls;
+    }
+}

@@ -1,0 +1,13 @@
+using ZalviRen.VLP.LightProtocol.Commands;
+using ZalviRen.VLP.Services;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace ZalviRen.VLP.LightProtocol {
+    /// <summary>
+    /// Sends a sequence of integers to the light.
+    /// </summary>
+    public interface ILightDataSender {
+        Task SendAsync(List<int> sequence);
+    }
+}

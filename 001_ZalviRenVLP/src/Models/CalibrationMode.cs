@@ -1,0 +1,9 @@
+namespace ZalviRen.VLP.Models {
+    /// <summary>
+    /// Explicit values; keep them stable.
+    /// </summary>
+    public enum CalibrationMode {
+        Auto = 0,
+        Manual = 1,
+    }
+}
