@@ -1,4 +1,3 @@
-using ZalviRen.Forms.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -11,6 +10,9 @@ namespace ZalviRen.VLP
 			// Must run before anything else so the XAML-declared resources exist before the first
 			// page is created.
 			InitializeComponent();
+
+			Resources["AppTemplate"] = new ControlTemplate(LoadBusyIndicatorTemplate);
+			Resources["SettingsItemTemplate"] = new ControlTemplate(LoadSettingsItemTemplate);
 
             // MainPage is set before the version check and sync start, so the app has a screen
             // even if those calls take time.

@@ -62,6 +62,8 @@ namespace ZalviRen.VLP
         // Web Links
         public const string WEB_URL_PRIVACY_POLICY = "https://www.company.example/privacy-policy";
         public const string WEB_URL_TERMS = "https://www.company.example/site-terms";
+        // Support phone number (placeholder)
+        public const string SUPPORT_PHONE_NUMBER = "+15550100";
 
         /// <summary>
         /// An empty string means no PIN has been set for the sensor.

@@ -14,7 +14,6 @@ using Newtonsoft.Json.Linq;
 using Plugin.Permissions;
 using Microsoft.Identity.Client;
 using ZalviRen.VLP.Models;
-using ZalviRen.VLP.Services;
 using Microsoft.WindowsAzure.MobileServices;
 using ZalviRen.VLP.Azure;
 using ZalviRen.VLP.Exceptions;
@@ -108,7 +107,6 @@ namespace ZalviRen.VLP
                     .WithB2CAuthority("https://login.example/tfp/tenant.example//B2C_1A_NCONFIGRP")
                     .Build();
 
-                client = new MobileServiceClient("https://api.example/", new HttpClientHandler());
                 string path = DependencyService.Get<IAzureDatabase>().GetDatabaseFilePath();
 
                 store = new MobileServiceSQLiteStore(path);

@@ -147,7 +147,7 @@ namespace ZalviRen.VLP
 
         public static void OpenSensorCommunicationTypePickerPage(INavigation navigation, Sensor sensor)
         {
-            navigation.PushAsync(new CommunicationTypePicker(sensor));
+            navigation.PushAsync(new Views.CommunicationTypePicker(sensor));
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace ZalviRen.VLP.Controls
 
             // This runs before any binding, so State still holds the property's default value
             // here. Any non-ENABLED default starts the layout dimmed and disabled.
-            if (State != ViewState.ENABLED)
+            if (State != ViewState.Enabled)
             {
                 IsEnabled = false;
                 Opacity = OpacityDisabled;

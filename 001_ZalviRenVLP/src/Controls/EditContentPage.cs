@@ -32,6 +32,7 @@ namespace ZalviRen.VLP.Controls
                         // Edit mode is closed before the cancel hook runs, so overrides see edit
                         // mode already off.
                         CloseEditMode();
+                        CancelEditMode();
 
                         onEditModeCancelClicked();
                     }

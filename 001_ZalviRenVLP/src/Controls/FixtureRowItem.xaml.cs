@@ -7,7 +7,6 @@ namespace ZalviRen.VLP.Controls
     using Xamarin.Forms.Xaml;
 
     using ZalviRen.VLP.Bluetooth;
-    using ZalviRen.VLP.Forms;
     using ZalviRen.VLP.ViewModels;
     using ZalviRen.VLP.Views;
     using ZalviRen.VLP.Strings;

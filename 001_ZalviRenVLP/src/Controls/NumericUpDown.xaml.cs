@@ -5,7 +5,7 @@ namespace ZalviRen.VLP.Controls
     public partial class NumericUpDown : ContentView
     {
         public static readonly BindableProperty MinProperty =
-        BindableProperty.Create("Min", typeof(double), typeof(NumericUpDown), double.MaxValue, BindingMode.TwoWay);
+        BindableProperty.Create("Min", typeof(double), typeof(NumericUpDown), double.MinValue, BindingMode.TwoWay);
 
         public static readonly BindableProperty MaxProperty =
         BindableProperty.Create("Max", typeof(double), typeof(NumericUpDown), double.MaxValue, BindingMode.TwoWay);

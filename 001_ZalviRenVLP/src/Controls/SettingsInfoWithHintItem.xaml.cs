@@ -27,7 +27,7 @@ namespace ZalviRen.VLP.Controls
             BindableProperty.Create(
                 propertyName: "Value",
                 returnType: typeof(string),
-                declaringType: typeof(SettingsInfoItem),
+                declaringType: typeof(SettingsInfoWithHintItem),
                 defaultValue: "",
                 defaultBindingMode: BindingMode.TwoWay,  
                 propertyChanged: OnValueChanged);
@@ -52,7 +52,7 @@ namespace ZalviRen.VLP.Controls
             BindableProperty.Create(
                 propertyName: "HintCommand",
                 returnType: typeof(System.Windows.Input.ICommand),
-                declaringType: typeof(SettingsInfoItem),
+                declaringType: typeof(SettingsInfoWithHintItem),
                 defaultValue: null,
                 defaultBindingMode: BindingMode.TwoWay);
 

@@ -230,7 +230,7 @@ namespace ZalviRen.VLP.LightProtocol
                 cmds.Add(factory.CreateSetOnModeCommand(profile.OnMode));
             }
 
-            if (profile.CalibrationMode == CalibrationMode.Automatic)
+            if (profile.CalibrationMode == CalibrationMode.Auto)
             {
                 cmds.Add(factory.CreateStartAutomaticCalibrationCommand());
             }

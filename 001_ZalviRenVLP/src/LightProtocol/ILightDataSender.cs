@@ -1,5 +1,4 @@
 using ZalviRen.VLP.LightProtocol.Commands;
-using ZalviRen.VLP.Services;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Identity.Client;
+using ZalviRen.VLP.Exceptions;
 
 namespace ZalviRen.VLP.Models
 {
@@ -33,8 +34,9 @@ namespace ZalviRen.VLP.Models
 			get
 			{
 
-				// A successful result has no Exception, so this is false.
-				Exception e = Exception;
+				// A successful result has no Exception, so this is false. A sign-in error comes
+				// wrapped in a LoginFailureException.
+				Exception e = Exception is LoginFailureException ? Exception.InnerException : Exception;
 				if (e is MsalServiceException)
 				{
 					if (((MsalServiceException)e).ErrorCode == "authentication_canceled")

@@ -70,7 +70,10 @@ namespace ZalviRen.VLP.Models
 				byte[] bytes = values[key];
 				if (bytes != null)
 				{
-					return BytesUtils.ConverFromLittleEndian(BytesUtils.PrependZeros(bytes, 4));
+					// Little-endian, so a short value is padded with zeros at the end.
+					byte[] padded = new byte[Math.Max(4, bytes.Length)];
+					Array.Copy(bytes, padded, bytes.Length);
+					return BytesUtils.ConverFromLittleEndian(padded);
 				}
 			}
 			return null;

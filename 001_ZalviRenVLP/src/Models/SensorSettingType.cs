@@ -9,6 +9,7 @@ namespace ZalviRen.VLP.Models {
         Trim,
         DimmingOnMode,
         DimmingDimToOfTimeDelay,
-        Photocell
+        Photocell,
+        SENSOR_GROUPING
     }
 }

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
+using ViewState = ZalviRen.VLP.Controls.ViewState;
 
 namespace ZalviRen.VLP.Utils
 {

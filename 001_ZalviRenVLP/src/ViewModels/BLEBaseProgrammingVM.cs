@@ -133,7 +133,7 @@ namespace ZalviRen.VLP.ViewModels
 
             var connection = createConnection(new SendCommandsConnection(device, connectionErrorCallback));
 
-            List<VLPCommand> commands = CommandGenerator.CreateIdentificationModeToggleCommand(pinCode); 
+            List<BLECommand> commands = CommandGenerator.CreateIdentificationModeToggleCommand(pinCode); 
 
             await connection.Execute(commands);
 
@@ -149,7 +149,7 @@ namespace ZalviRen.VLP.ViewModels
             }
         }
 
-        private void connectionErrorCallback(IDevice device, Exception e)
+        protected void connectionErrorCallback(IDevice device, Exception e)
         {
             // One failed connection tears down every active connection, not just the one that
             // failed.

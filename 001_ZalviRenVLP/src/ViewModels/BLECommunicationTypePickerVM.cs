@@ -35,6 +35,14 @@ namespace ZalviRen.VLP.ViewModels
             }
         }
 
+        public bool SensorSupportsBle
+        {
+            get
+            {
+                return sensor.IsBLE;
+            }
+        }
+
         public BLECommunicationTypePickerVM(Sensor sensor, INavigation navigation)
         {
             // The getters read from this field with no null check, so a null sensor fails only

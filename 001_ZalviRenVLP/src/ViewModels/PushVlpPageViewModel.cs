@@ -2,7 +2,6 @@ using ZalviRen.VLP.Controls;
 using ZalviRen.VLP.LightProtocol;
 using ZalviRen.VLP.LightProtocol.Commands;
 using ZalviRen.VLP.Models;
-using ZalviRen.VLP.Services;
 using ZalviRen.VLP.Strings;
 using Plugin.Connectivity;
 using System.Collections.Generic;
@@ -48,7 +47,9 @@ namespace ZalviRen.VLP.ViewModels {
         public ICommand GoHomeCommand {
             get {
                 return new Command(() => {
-                    // Goes back to the root page and skips every page in between.
+                    // Goes back to the root page and skips every page in between. Popping to root
+                    // raises no Popped for this page, so a send in progress is stopped here.
+                    OnPopped();
                     view.Navigation.PopToRootAsync();
                 });
             }

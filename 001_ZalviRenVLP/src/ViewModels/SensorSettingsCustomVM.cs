@@ -9,6 +9,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using ViewState = ZalviRen.VLP.Controls.ViewState;
 
 namespace ZalviRen.VLP.ViewModels
 {
@@ -88,7 +89,6 @@ namespace ZalviRen.VLP.ViewModels
             this.IsIdleUnitDimEnabled = p.DimToOfDelay != null;
             this.IsOnModeEnabled = p.OnMode != null;
             this.IsTestModeEnabled = p.TestMode != null;
-            this.IsAutoCalibrateEnabled = p.CalibrationMode == CalibrationMode.Auto;
 
             if (p.OccupancyTimeDelay == null)
             {
@@ -131,6 +131,7 @@ namespace ZalviRen.VLP.ViewModels
             // to a separate copy, so ResetToDefault can restore it.
             this.orgProfile = p;
             this.profile = new Profile(p);
+            this.IsAutoCalibrateEnabled = p.CalibrationMode == CalibrationMode.Auto;
             this.pinDefault = this.profile.Pin;
         }
 
@@ -712,6 +713,7 @@ namespace ZalviRen.VLP.ViewModels
         /// </summary>
         public void ResetToDefault()
         {
+            Page?.ResetPin();
             profile = new Profile(orgProfile);
             timeDelayEnabled = false;
             trimHighEnabled = false;

@@ -1,6 +1,5 @@
 using ZalviRen.VLP.LightProtocol;
 using ZalviRen.VLP.Models;
-using ZalviRen.VLP.Navigation;
 using ZalviRen.VLP.Views;
 using Xamarin.Forms;
 

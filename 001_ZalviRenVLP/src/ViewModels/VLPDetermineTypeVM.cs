@@ -2,7 +2,6 @@ using ZalviRen.VLP.Exceptions;
 using ZalviRen.VLP.LightProtocol;
 using ZalviRen.VLP.LightProtocol.Commands;
 using ZalviRen.VLP.Models;
-using ZalviRen.VLP.Navigation;
 using ZalviRen.VLP.Strings;
 using ZalviRen.VLP.Views;
 using System.Collections.Generic;
@@ -83,10 +82,14 @@ namespace ZalviRen.VLP.ViewModels
         protected override async void OnVlpSendSuccess()
         {
             // After a successful send the user confirms whether the sensor reacted; only a yes
-            // opens the sensor settings.
+            // opens the sensor settings, a no the incompatible-device page.
             if (await view.ShowConfirmMessageDialog(Localization.VLPTestDialogTitle, Localization.VLPTestDialogMessage, Localization.VLPTestDialogYes, Localization.VLPTestDialogNo))
             {
                 NavigationFactory.OpenVLPSettings(view.Navigation, sensor);
+            }
+            else
+            {
+                OpenVLPNotWorking.Execute(null);
             }
         }
     }

@@ -1,12 +1,8 @@
 using Xamarin.Forms;
 using ZalviRen.VLP.Models;
-using ZalviRen.VLP.Helpers;
 using ZalviRen.VLP.ViewModels;
 using ZalviRen.VLP.Controls;
-using ZalviRen.VLP.Services.Scene.V1;
-using ZalviRen.VLP.Services.Fixture.V1;
 using ZalviRen.VLP.Bluetooth;
-using ZalviRen.VLP.Services;
 
 namespace ZalviRen.VLP.Views
 {
@@ -38,7 +34,7 @@ namespace ZalviRen.VLP.Views
                 this,
                 bleFixturesList,
                 (IBaseView baseView, IDevice fixture) =>
-                    new FixtureRowItem (baseView, bleFixturesList, model, fixture)
+                    new FixtureRowItem (baseView, bleFixturesList, model, fixture, false, false, null)
             );
 
             model = new BLEDetermineTypeVM(this, toast, sensor, view, Resources);

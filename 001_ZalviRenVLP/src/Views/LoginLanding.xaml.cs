@@ -3,7 +3,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using ZalviRen.VLP.Helpers;
 using ZalviRen.VLP.ViewModels;
 
 namespace ZalviRen.VLP.Views

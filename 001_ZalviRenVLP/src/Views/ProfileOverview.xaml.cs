@@ -1,6 +1,5 @@
 using ZalviRen.VLP.Controls;
 using ZalviRen.VLP.Models;
-using ZalviRen.VLP.Router;
 using ZalviRen.VLP.Strings;
 using ZalviRen.VLP.Utils;
 using ZalviRen.VLP.ViewModels;

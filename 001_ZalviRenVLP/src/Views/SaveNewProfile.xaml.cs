@@ -1,6 +1,5 @@
 using ZalviRen.VLP.Models;
 using ZalviRen.VLP.ViewModels;
-using ZalviRen.VLP.ViewModels.SQLite;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

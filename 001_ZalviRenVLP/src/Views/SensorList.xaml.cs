@@ -1,11 +1,8 @@
-using ZalviRen.VLP.UI;
 using ZalviRen.VLP.ViewModels;
 using ZalviRen.VLP.Bluetooth;
 using Xamarin.Forms;
 using ZalviRen.VLP.Strings;
 using ZalviRen.VLP.Models;
-using ZalviRen.VLP.Behaviors;
-using ZalviRen.VLP.Cells;
 using ZalviRen.VLP.Controls;
 
 namespace ZalviRen.VLP.Views

@@ -18,5 +18,13 @@ namespace ZalviRen.VLP.Views
             InitializeComponent();
         }
 
+        /// <summary>
+        /// Shows the given view model's profile, for pages that do not pass one down.
+        /// </summary>
+        public SensorSettingsProfilePresets(SensorSettingsProfilePresetsVM vm) : this()
+        {
+            BindingContext = vm;
+        }
+
     }
 }

@@ -2,6 +2,7 @@ using ZalviRen.VLP.Azure;
 using Android.OS;
 using Android.Webkit;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZalviRen.VLP.Droid.Azure.AzureAuthenticate))]
 namespace ZalviRen.VLP.Droid.Azure
 {
     class AzureAuthenticate : IAzureAuthenticate

@@ -1,6 +1,7 @@
 using System.IO;
 using ZalviRen.VLP.Azure;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZalviRen.VLP.Droid.Azure.AzureDatabase))]
 namespace ZalviRen.VLP.Droid.Azure
 {
     class AzureDatabase : IAzureDatabase

@@ -1,6 +1,7 @@
 using ZalviRen.VLP.Azure;
 using System.Net;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ZalviRen.VLP.Droid.Azure.ServicePointManager))]
 namespace ZalviRen.VLP.Droid.Azure
 {
     class ServicePointManager : IServicePointManager

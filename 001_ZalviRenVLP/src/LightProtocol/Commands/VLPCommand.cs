@@ -1,5 +1,3 @@
-using ZalviRen.VLP.Helpers;
-
 namespace ZalviRen.VLP.LightProtocol.Commands
 {
     /// <summary>

@@ -7,9 +7,9 @@ namespace ZalviRen.VLP.LightProtocol.Commands
     /// <summary>
     /// A placeholder that always reports failure without touching the connection.
     /// </summary>
-    public class BLEFailCommand : BLECommand
+    public class BLEUnsupportedCommand : BLECommand
     {
-        public BLEFailCommand() : base(null, 0) { }
+        public BLEUnsupportedCommand() : base(null, 0) { }
 
         public override Task<bool> WriteAsync(Connection connection, List<ICharacteristic> characteristics)
         {

@@ -2,7 +2,7 @@ using Xamarin.Forms;
 using ZalviRen.VLP.Models;
 
 namespace ZalviRen.VLP.Controls {
-	public class SensorGrid : Grid {
+	public class SensorStackLayout : StackLayout {
 
         public UIReorderElement Item
         {
@@ -10,12 +10,12 @@ namespace ZalviRen.VLP.Controls {
             set { SetValue(ItemProperty, value); }
         }
         public static BindableProperty ItemProperty = BindableProperty.Create(
-            "Item", typeof(UIReorderElement), typeof(SensorGrid), null, BindingMode.TwoWay, null, OnItemChanged);
+            "Item", typeof(UIReorderElement), typeof(SensorStackLayout), null, BindingMode.TwoWay, null, OnItemChanged);
 
         private static void OnItemChanged(BindableObject bindable, object oldValue, object newValue)
         {
             UIReorderElement item = (UIReorderElement)newValue;
-            SensorGrid grid = (SensorGrid)bindable;
+            SensorStackLayout grid = (SensorStackLayout)bindable;
             // The lookup runs once and is cached. A child named reorderingControls must be in the
             // name scope before Item is first set.
             if (grid.reorderingControls == null)

@@ -1,0 +1,190 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+
+namespace ZalviRen.VLP.Tests
+{
+    /// <summary>
+    /// Runs the host program (the app on the phone stand-in) as a child process with its own HOME
+    /// and drives it with screen commands, as a user would.
+    /// </summary>
+    public sealed class AppSession : IDisposable
+    {
+        /// <summary>The line the host prints after each screen.</summary>
+        public const string EndOfScreen = ">";
+
+        private static readonly TimeSpan ScreenTimeout = TimeSpan.FromSeconds(60);
+        private static readonly List<string> createdHomes = new List<string>();
+
+        private readonly Process process;
+        private readonly BlockingCollection<string> output = new BlockingCollection<string>();
+        private readonly StringBuilder errors = new StringBuilder();
+
+        public string Home { get; }
+
+        /// <summary>The last screen the host printed.</summary>
+        public string Screen { get; private set; }
+
+        public bool HasEnded => process.HasExited;
+
+        static AppSession()
+        {
+            AppDomain.CurrentDomain.ProcessExit += (s, e) =>
+            {
+                foreach (var home in createdHomes)
+                {
+                    try { Directory.Delete(home, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+                }
+            };
+        }
+
+        private AppSession(string home, IDictionary<string, string> env)
+        {
+            Home = home;
+            var startInfo = new ProcessStartInfo("dotnet")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+                WorkingDirectory = Path.GetDirectoryName(HostDll())
+            };
+            startInfo.ArgumentList.Add(HostDll());
+            startInfo.Environment["HOME"] = home;
+            if (env != null)
+            {
+                foreach (var pair in env)
+                    startInfo.Environment[pair.Key] = pair.Value;
+            }
+            process = new Process { StartInfo = startInfo };
+            process.OutputDataReceived += (s, e) =>
+            {
+                if (e.Data == null)
+                    output.CompleteAdding();
+                else
+                    output.Add(e.Data);
+            };
+            process.ErrorDataReceived += (s, e) =>
+            {
+                lock (errors)
+                    errors.AppendLine(e.Data);
+            };
+            process.Start();
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            Screen = ReadScreen();
+        }
+
+        /// <summary>Starts the app with a fresh, empty home folder (a new install).</summary>
+        public static AppSession Start()
+        {
+            string home = Directory.CreateTempSubdirectory("zalviren-home-").FullName;
+            lock (createdHomes)
+                createdHomes.Add(home);
+            return new AppSession(home, null);
+        }
+
+        /// <summary>Starts the app with the given home folder and extra environment variables.</summary>
+        public static AppSession Start(string home, IDictionary<string, string> env = null)
+        {
+            return new AppSession(home, env);
+        }
+
+        /// <summary>Sends one command; returns the next screen with any lines printed since the previous one.</summary>
+        public string Do(string command)
+        {
+            if (process.HasExited)
+                throw new InvalidOperationException("the app has ended; last screen:\n" + Screen);
+            process.StandardInput.WriteLine(command);
+            process.StandardInput.Flush();
+            Screen = ReadScreen();
+            return Screen;
+        }
+
+        /// <summary>Allows the permission prompt if shown, then signs in as the account and waits for the main screen.</summary>
+        public string SignIn(string account)
+        {
+            if (Screen.Contains("[Allow]"))
+                Do("tap Allow");
+            Do("tap Sign in");
+            Do("set 1 " + account);
+            Do("tap Sign in");
+            for (int i = 0; i < 20 && !Screen.Contains("== [logo] =="); i++)
+                Do("wait 0.5");
+            if (!Screen.Contains("== [logo] =="))
+                throw new InvalidOperationException("not signed in as " + account + ":\n" + Screen);
+            return Screen;
+        }
+
+        private string ReadScreen()
+        {
+            var screen = new StringBuilder();
+            var deadline = DateTime.UtcNow + ScreenTimeout;
+            while (true)
+            {
+                var left = deadline - DateTime.UtcNow;
+                if (left <= TimeSpan.Zero)
+                {
+                    Kill();
+                    throw new TimeoutException("no screen from the host within " + ScreenTimeout + ":\n" + screen + Errors());
+                }
+                if (!output.TryTake(out string line, left))
+                {
+                    if (output.IsCompleted)
+                        return screen.ToString();
+                    continue;
+                }
+                if (line == EndOfScreen)
+                    return screen.ToString();
+                screen.AppendLine(line);
+            }
+        }
+
+        private string Errors()
+        {
+            lock (errors)
+                return errors.Length > 0 ? "\nstderr:\n" + errors : "";
+        }
+
+        private void Kill()
+        {
+            try { process.Kill(true); } catch (InvalidOperationException) { }
+        }
+
+        /// <summary>Waits for the app to end by itself.</summary>
+        public bool WaitForEnd(int milliseconds = 30000) => process.WaitForExit(milliseconds);
+
+        /// <summary>Sends quit and waits for the app to end.</summary>
+        public void Dispose()
+        {
+            if (!process.HasExited)
+            {
+                try
+                {
+                    process.StandardInput.WriteLine("quit");
+                    process.StandardInput.Close();
+                }
+                catch (IOException) { }
+                if (!process.WaitForExit(30000))
+                    Kill();
+            }
+            process.Dispose();
+        }
+
+        /// <summary>The built host program in the Host project's output folder.</summary>
+        private static string HostDll()
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            string framework = Path.GetFileName(Path.TrimEndingDirectorySeparator(dir.FullName));
+            string configuration = dir.Parent.Name;
+            while (dir != null && !File.Exists(Path.Combine(dir.FullName, "ZalviRenVLP.slnx")))
+                dir = dir.Parent;
+            if (dir == null)
+                throw new FileNotFoundException("repository root (ZalviRenVLP.slnx) not found above " + AppContext.BaseDirectory);
+            return Path.Combine(dir.FullName, "stubs", "Host", "bin", configuration, framework, "ZalviRen.Host.dll");
+        }
+    }
+}
