@@ -126,7 +126,7 @@ namespace ZalviRen.VLP
             }
             catch (Exception e )
             {
-                System.Console.WriteLine(e);
+                System.Console.WriteLine(e);System.Console.Error.WriteLine("DEBUGY " + e);
             }
 
             CrossConnectivity.Current.ConnectivityChanged += networkConnectionChanged;
@@ -532,8 +532,9 @@ namespace ZalviRen.VLP
                 await operation.ExecuteAsync();
                 Settings.AzurePushFailed = false;
             }
-            catch
+            catch (Exception DEBUGX)
             {
+                System.Console.Error.WriteLine("DEBUGX " + DEBUGX);
                 Settings.AzurePushFailed = true;
             }
         }

@@ -56,7 +56,7 @@ namespace ZalviRen.VLP.Tests
             using var app = AppSession.Start();
             app.SignIn("dana");
             app.Do("tap Edit");
-            string moved = app.Do("tap Ceiling mount > ic_up");
+            string moved = app.Do("tap ic_up");
 
             Assert.Equal(moved, app.Do("recreate"));
         }
@@ -68,9 +68,11 @@ namespace ZalviRen.VLP.Tests
             using (var app = AppSession.Start())
             {
                 home = app.Home;
-                original = app.SignIn("dana");
+                app.SignIn("dana");
+                // The user's details arrive after the main screen and add the demo sensors.
+                original = app.Do("wait 1");
                 app.Do("tap Edit");
-                Assert.NotEqual(RowOrder(original), RowOrder(app.Do("tap Ceiling mount > ic_up")));
+                Assert.NotEqual(RowOrder(original), RowOrder(app.Do("tap ic_up")));
                 app.Do("quit");
             }
             using (var again = AppSession.Start(home))
@@ -81,10 +83,11 @@ namespace ZalviRen.VLP.Tests
             }
         }
 
-        /// <summary>The sensor rows in order, by the tappable part of each row.</summary>
+        /// <summary>The sensor rows in order, by the sensor's name and series.</summary>
         private static string RowOrder(string screen)
         {
-            return string.Join("\n", screen.Split('\n').Where(l => l.StartsWith("- ")).Select(l => l.Substring(l.LastIndexOf('['))));
+            return string.Join("\n", screen.Split('\n').Where(l => l.StartsWith("- "))
+                .Select(l => string.Join(" | ", l.Substring(l.LastIndexOf('[')).Split(" | ").Take(2))));
         }
 
         [Fact]

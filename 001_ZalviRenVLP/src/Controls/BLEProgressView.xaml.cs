@@ -32,8 +32,9 @@ namespace ZalviRen.VLP.Controls
         private async void startAnimation()
         {
             // Each pass turns the image another 360 degrees over 1000 ms. Both flags are checked
-            // only between passes.
-            while (onScreen && IsVisible)
+            // only between passes. With the phone's animations off a pass ends at once, so the
+            // loop would never give the main thread back: then the image stays still.
+            while (onScreen && IsVisible && Xamarin.Forms.Internals.Ticker.Default.SystemEnabled)
             {
                 await loadingView.RelRotateTo(360, 1000);
             }

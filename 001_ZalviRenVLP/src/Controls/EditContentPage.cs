@@ -32,7 +32,6 @@ namespace ZalviRen.VLP.Controls
                         // Edit mode is closed before the cancel hook runs, so overrides see edit
                         // mode already off.
                         CloseEditMode();
-                        CancelEditMode();
 
                         onEditModeCancelClicked();
                     }

@@ -1,5 +1,3 @@
-using ZalviRen.VLP.Utils;
-
 namespace ZalviRen.VLP.Models
 {
     /// <summary>
@@ -32,20 +30,18 @@ namespace ZalviRen.VLP.Models
 
         /// <summary>
         /// Leaves edit mode without saving: the cached order is dropped, so the next load reads the
-        /// saved order again, and the list is told to reload.
+        /// saved order again.
         /// </summary>
         public void CancelSensorEditMode()
         {
             IsSensorEditEnabled = false;
             DataManager.DefaultManager.InvalidateSensorOrdersCache();
-            BroadcastManager.Instance.SendMessage(BroadcastMessages.SENSORS_DATA_CHANGED);
         }
 
         public void CancelSensorSettingsEditMode()
         {
             IsSensorSettingsEditEnabled = false;
             DataManager.DefaultManager.InvalidateSensorSettingOrdersCache();
-            BroadcastManager.Instance.SendMessage(BroadcastMessages.SENSORS_SETTINGS_ORDER_CHANGES);
         }
     }
 }

@@ -46,7 +46,9 @@ namespace ZalviRen.VLP.ViewModels {
         }
 
         private void onProfileSaved() {
-            view.PopAsync();
+            // Runs while the duplicate page is still popping, before this page shows again, so
+            // the pop goes through the navigation itself, which queues it after that one.
+            navigation.PopAsync();
         }
 
         private class ProfileLoader : BaseDataLoadVM<object> {

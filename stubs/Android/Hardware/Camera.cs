@@ -1,6 +1,7 @@
 // Stand-in for Android.Hardware.Camera (the older camera API) playing the phone's torch. Every
-// switch of the torch is appended to $HOME/.zalviren/torch-switches.log as "<unix ms> on|off";
-// Release prints "[torch] N switches" for the session. ZALVIREN_TORCH=none gives a phone whose
+// switch of the torch is appended to $HOME/.zalviren/torch-switches.log as "<unix ms> on|off"
+// (buffered, so the disk does not stretch the flashes, and written out on Release); Release prints
+// "[torch] N switches" for the session. ZALVIREN_TORCH=none gives a phone whose
 // camera has no flash (no flash mode, no supported flash modes).
 using System;
 using System.Collections.Generic;
@@ -18,6 +19,7 @@ namespace Android.Hardware
         private bool torchOn;
         private bool released;
         private int switches;
+        private StreamWriter log;
 
         public static Camera Open()
         {
@@ -69,6 +71,7 @@ namespace Android.Hardware
             {
                 Switch(false);
             }
+            log?.Dispose();
             if (hasTorch)
             {
                 Console.WriteLine($"[torch] {switches} switches");
@@ -80,8 +83,12 @@ namespace Android.Hardware
             long ms = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
             torchOn = on;
             switches++;
-            Directory.CreateDirectory(Path.GetDirectoryName(LogPath));
-            File.AppendAllText(LogPath, ms + (on ? " on" : " off") + "\n");
+            if (log == null)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(LogPath));
+                log = new StreamWriter(LogPath, true);
+            }
+            log.Write(ms + (on ? " on" : " off") + "\n");
         }
 
         public class Parameters

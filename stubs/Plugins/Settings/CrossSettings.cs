@@ -2,6 +2,7 @@
 // $HOME/.zalviren/settings.json so they outlive a restart, as the phone's preferences do.
 using System;
 using System.IO;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Plugin.Settings.Abstractions;
 
@@ -22,7 +23,10 @@ namespace Plugin.Settings
 
         public FileSettings()
         {
-            values = File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : new JObject();
+            // Dates stay strings, so a value reads back exactly as it was written.
+            values = File.Exists(path)
+                ? JsonConvert.DeserializeObject<JObject>(File.ReadAllText(path), new JsonSerializerSettings { DateParseHandling = DateParseHandling.None })
+                : new JObject();
         }
 
         public bool AddOrUpdateValue(string key, string value) => set(key, value);
