@@ -126,7 +126,7 @@ namespace ZalviRen.VLP
             }
             catch (Exception e )
             {
-                System.Console.WriteLine(e);System.Console.Error.WriteLine("DEBUGY " + e);
+                System.Console.WriteLine(e);
             }
 
             CrossConnectivity.Current.ConnectivityChanged += networkConnectionChanged;
@@ -532,9 +532,8 @@ namespace ZalviRen.VLP
                 await operation.ExecuteAsync();
                 Settings.AzurePushFailed = false;
             }
-            catch (Exception DEBUGX)
+            catch
             {
-                System.Console.Error.WriteLine("DEBUGX " + DEBUGX);
                 Settings.AzurePushFailed = true;
             }
         }

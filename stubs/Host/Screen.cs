@@ -381,9 +381,6 @@ namespace ZalviRen.Host
                     names.Add(text);
                 return;
             }
-            var source = element.GetType().GetProperty("Source")?.GetValue(element) as ImageSource;
-            if (source != null && names.Count == 0 && top)
-                names.Add(ImageName(source));
             foreach (var child in Children(element))
                 CollectNames(child, names, false);
             if (top && names.Count == 0)
@@ -404,7 +401,8 @@ namespace ZalviRen.Host
         {
             if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0))
                 return;
-            if (element.GetType().GetProperty("Source")?.GetValue(element) is ImageSource source && ImageName(source) != "")
+            // Image, and image views of other libraries (CachedImage), show an ImageSource.
+            if (element.GetType().GetProperty("Source", typeof(ImageSource))?.GetValue(element) is ImageSource source && ImageName(source) != "")
                 names.Add(ImageName(source));
             foreach (var child in Children(element))
                 if (!IsInteractive(child))

@@ -28,8 +28,6 @@ namespace ZalviRen.VLP.Tests
         /// <summary>The last screen the host printed.</summary>
         public string Screen { get; private set; }
 
-        public bool HasEnded => process.HasExited;
-
         static AppSession()
         {
             AppDomain.CurrentDomain.ProcessExit += (s, e) =>

@@ -12,6 +12,166 @@ namespace ZalviRen.VLP.Tests
     /// <summary>Bluetooth: discovering fixtures, PIN and encrypted link, push, identify, factory reset, diagnostics, rename, device-type test.</summary>
     public class BluetoothTests
     {
+        // ---- jobs ----
+
+        [Fact]
+        public void ListsTheFixturesInRangeStrongestSignalFirst()
+        {
+            using var app = AppSession.Start();
+            app.SignIn("alice");
+            string screen = openPushPage(app);
+
+            int hall = screen.IndexOf("[ZR-Hall-01]"), office = screen.IndexOf("[ZR-Office-02]"), garage = screen.IndexOf("[ZR-Garage-03]");
+            Assert.True(hall >= 0 && hall < office && office < garage, screen);
+        }
+
+        [Fact]
+        public void WithBluetoothOffTheListSaysItIsNotEnabled()
+        {
+            using var app = AppSession.Start(newHome(), new Dictionary<string, string> { { "ZALVIREN_BLUETOOTH", "off" } });
+            app.SignIn("alice");
+            string screen = openPushPage(app);
+
+            Assert.Contains("Bluetooth is turned off", screen);
+            Assert.DoesNotContain("ZR-Hall-01", screen);
+        }
+
+        [Fact]
+        public void PushUnlocksEachFixtureWithThePinAndWritesTheTrims()
+        {
+            using var app = AppSession.Start();
+            app.SignIn("alice");
+            openPushPage(app);
+            app.Do("tap Select all");
+            string screen = app.Do("tap Send to selected devices");
+            for (int i = 0; i < 10 && !screen.Contains("fixtures programmed"); i++)
+                screen += app.Do("wait 1");
+
+            Assert.Contains("[fixture ZR-Hall-01] pin = 31 32 33 34 35 36", screen);
+            Assert.Contains("[fixture ZR-Hall-01] trim high = 08", screen);
+            Assert.Contains("[fixture ZR-Office-02] trim high = 08", screen);
+            // ZR-Garage-03 has another PIN: it takes nothing and its row fails with an error.
+            Assert.DoesNotContain("[fixture ZR-Garage-03] pin", screen);
+            Assert.DoesNotContain("[fixture ZR-Garage-03] trim", screen);
+            Assert.Contains("2 of 3 fixtures programmed", screen);
+            Assert.Contains("did not accept the PIN", screen);
+        }
+
+        [Fact]
+        public void IdentifyMakesTheFixtureSignal()
+        {
+            using var app = AppSession.Start();
+            app.SignIn("alice");
+            openPushPage(app);
+
+            Assert.Contains("[fixture ZR-Hall-01] identify = 01", app.Do("tap Identify"));
+        }
+
+        [Fact]
+        public void FactoryResetWithTheSixDigitPinResetsTheSelectedFixture()
+        {
+            using var app = AppSession.Start();
+            app.SignIn("alice");
+            app.Do("tap HALEON");
+            app.Do("tap Bluetooth");
+            app.Do("tap Factory reset");
+            app.Do("set 1 123456");
+            waitForFixtures(app, "tap Start");
+            app.Do("set 2 on");
+
+            string screen = app.Do("tap Send to selected devices");
+            Assert.Contains("[fixture ZR-Office-02] factory reset = 01", screen);
+            Assert.DoesNotContain("[fixture ZR-Hall-01] factory reset", screen);
+        }
+
+        [Fact]
+        public void DiagnosticsShowTheFixturesValuesAfterThePin()
+        {
+            using var app = AppSession.Start();
+            app.SignIn("dana");
+            app.Do("tap HALEON");
+            app.Do("tap Bluetooth");
+            waitForFixtures(app, "tap Get diagnostics");
+            app.Do("tap Diagnostics");
+            app.Do("set 1 123456");
+            string screen = app.Do("tap OK");
+
+            Assert.Contains("Fixture diagnostics", screen);
+            foreach (var value in new[] { "ZR-Hall-01", "1234", "41", "2.1.0.5", "BLE 1.8", "1.0.4.0", "SH-2041", "SN-119", "Read at" })
+                Assert.Contains(value, screen);
+        }
+
+        [Fact]
+        public void WithoutTheDiagnosticsPermissionBluetoothOpensTheSettings()
+        {
+            using var app = AppSession.Start();
+            app.SignIn("alice");
+            app.Do("tap HALEON");
+            string screen = app.Do("tap Bluetooth");
+
+            Assert.Contains("HALEON / LSX Series - Bluetooth", screen);
+            Assert.DoesNotContain("Get diagnostics", screen);
+        }
+
+        [Fact]
+        public void RenamedFixtureKeepsItsNameAfterRefreshAndRestart()
+        {
+            string home;
+            using (var app = AppSession.Start())
+            {
+                home = app.Home;
+                app.SignIn("alice");
+                openPushPage(app);
+                app.Do("tap ic_arrow");
+                app.Do("set 1 Kitchen");
+                string screen = app.Do("tap Done");
+
+                Assert.Contains("[fixture ZR-Hall-01] device name = 4B 69 74 63 68 65 6E", screen);
+                Assert.Contains("[Kitchen]", app.Do("tap Refresh"));
+            }
+            using (var app = AppSession.Start(home))
+            {
+                Assert.Contains("[Kitchen]", openPushPage(app));
+            }
+        }
+
+        [Fact]
+        public void DeviceTypeTestIdentifiesAFixtureThenLeadsToBluetoothOrLight()
+        {
+            using var app = AppSession.Start();
+            app.SignIn("alice");
+            app.Do("tap HALEON");
+            waitForFixtures(app, "tap Not sure");
+            app.Do("tap Identify");
+            app.Do("set 1 123456");
+            Assert.Contains("[fixture ZR-Hall-01] identify = 01", app.Do("tap OK"));
+
+            Assert.Contains("HALEON / LSX Series - Bluetooth", app.Do("tap My sensor is listed"));
+            app.Do("back");
+            Assert.Contains("Light (VLP)", app.Do("tap My sensor is not listed"));
+        }
+
+        /// <summary>A Bluetooth sensor, PIN 123456, custom high trim 80, Start: the fixtures in range.</summary>
+        private static string openPushPage(AppSession app)
+        {
+            app.Do("tap HALEON");
+            app.Do("tap Bluetooth");
+            app.Do("set 1 123456");
+            app.Do("set 4 on");
+            app.Do("set 4 80");
+            return waitForFixtures(app, "tap Start");
+        }
+
+        private static string waitForFixtures(AppSession app, string command)
+        {
+            string screen = app.Do(command);
+            for (int i = 0; i < 10 && !screen.Contains("ZR-Garage-03") && !screen.Contains("-- Error --"); i++)
+                screen = app.Do("wait 0.5");
+            return screen;
+        }
+
+        private static string newHome() => System.IO.Directory.CreateTempSubdirectory("zalviren-home-").FullName;
+
         // ---- rules ----
 
         [Fact]

@@ -12,9 +12,19 @@ using ZalviRen.VLP.Strings;
 namespace ZalviRen.VLP.Tests
 {
     /// <summary>
+    /// The torch's flashes are timed by a busy-waiting sender; run alone so other apps don't
+    /// stretch them.
+    /// </summary>
+    [CollectionDefinition(nameof(LightTests), DisableParallelization = true)]
+    public class LightTestsCollection
+    {
+    }
+
+    /// <summary>
     /// Programming by light: pushing settings, factory reset and the device-type test through the
     /// torch, whose switch log is decoded back into bytes; then the protocol's rules.
     /// </summary>
+    [Collection(nameof(LightTests))]
     public class LightTests
     {
         static readonly byte[] Sync = { 0x01, 0, 0, 0 };
@@ -26,7 +36,8 @@ namespace ZalviRen.VLP.Tests
 
         /// <summary>
         /// Reads the torch's switch log: each on/off pair is one bit, about 140 ms on a 1 and about
-        /// 40 ms a 0, least significant bit first.
+        /// 40 ms a 0, least significant bit first. The sender busy-waits at least the time asked,
+        /// so a busy machine only ever stretches a flash: from 120 ms it is a 1.
         /// </summary>
         static byte[] DecodeTorch(string home)
         {
@@ -42,7 +53,7 @@ namespace ZalviRen.VLP.Tests
                 long onMs = long.Parse(lines[2 * bit + 1][0]) - long.Parse(lines[2 * bit][0]);
                 if (bit % 8 == 0)
                     bytes.Add(0);
-                if (onMs > 90)
+                if (onMs >= 120)
                     bytes[bytes.Count - 1] |= (byte)(1 << (bit % 8));
             }
             return bytes.ToArray();
@@ -58,6 +69,130 @@ namespace ZalviRen.VLP.Tests
                     return screen;
             }
             throw new TimeoutException("the torch never finished:\n" + app.Screen);
+        }
+
+        /// <summary>Signs in, opens the light settings of the dimming wall sensor.</summary>
+        static AppSession OpenLightSettings(IDictionary<string, string> env = null)
+        {
+            var app = env == null ? AppSession.Start() : AppSession.Start(Directory.CreateTempSubdirectory("zalviren-home-").FullName, env);
+            app.SignIn("alice");
+            app.Do("tap Wall mount dimming");
+            return app;
+        }
+
+        static void SendProfile(AppSession app)
+        {
+            app.Do("set 1 123");
+            app.Do("set 3 on");
+            app.Do("set 3 5 min");
+            app.Do("set 5 on");
+            app.Do("set 5 70");
+            app.Do("tap Start");
+            app.Do("tap Send");
+        }
+
+        /// <summary>From the sensor list to the light test page of a Bluetooth-capable sensor.</summary>
+        static AppSession OpenLightTest()
+        {
+            var app = AppSession.Start();
+            app.SignIn("alice");
+            app.Do("tap Integrated end mount");
+            app.Do("tap " + Localization.DeviceTypeDetermineHelpLink);
+            app.Do("wait 1");
+            Assert.Contains(Localization.PushVlpDescription, app.Do("tap " + Localization.SesnorIsNotListerTryVLP));
+            return app;
+        }
+
+        // ---- jobs
+
+        [Fact]
+        public void PushedSettingsFlashSyncUnlockAndBothSettings()
+        {
+            using var app = OpenLightSettings();
+            SendProfile(app);
+            Assert.Contains("[Allow] [Deny]", app.Screen);
+            app.Do("tap Allow");
+
+            Assert.Contains(Localization.VLPSentSuccess, WaitForTorch(app));
+            Assert.Equal(Frames(Sync, Unlock123, new byte[] { 0x04, 2, 0, 0 }, new byte[] { 0x0F, 7, 0, 0 }, new byte[] { 0x07, 2, 0, 0 }),
+                DecodeTorch(app.Home));
+        }
+
+        [Fact]
+        public void FactoryResetNeedsThreeDigitsThenFlashesTheResetFrame()
+        {
+            using var app = OpenLightSettings();
+            app.Do("tap Factory reset");
+            Assert.Contains("[Start] (disabled)", app.Do("set 1 12"));
+            app.Do("set 1 123");
+            app.Do("tap Start");
+            app.Do("tap Send");
+            app.Do("tap Allow");
+
+            WaitForTorch(app);
+            Assert.Equal(Frames(Sync, Unlock123, new byte[] { 0x05, 2, 0, 0 }), DecodeTorch(app.Home));
+        }
+
+        [Fact]
+        public void LightTestFlashesTheCurtsyAndANoLeadsToTheIncompatiblePage()
+        {
+            using var app = OpenLightTest();
+            app.Do("tap Send");
+            app.Do("set 1 123");
+            app.Do("tap OK");
+            app.Do("tap Allow");
+
+            Assert.Contains(Localization.VLPTestDialogMessage, WaitForTorch(app));
+            Assert.Equal(Frames(Sync, Unlock123, new byte[] { 0x05, 0, 0, 0 }), DecodeTorch(app.Home));
+            Assert.Contains(Localization.IncompatibleDeviceDescription, app.Do("tap No"));
+            Assert.Contains(Localization.SensorListHeaderText, app.Do("tap " + Localization.ReturnHome));
+        }
+
+        [Fact]
+        public void NoCameraPermissionOrNoTorchFlashesNothing()
+        {
+            using (var app = OpenLightSettings())
+            {
+                SendProfile(app);
+                Assert.Contains(Localization.NoCameraPermission, app.Do("tap Deny"));
+                Assert.Empty(DecodeTorch(app.Home));
+            }
+            using (var app = OpenLightSettings(new Dictionary<string, string> { ["ZALVIREN_TORCH"] = "none" }))
+            {
+                SendProfile(app);
+                Assert.Contains(Localization.CameraFail, app.Do("tap Allow"));
+                Assert.Empty(DecodeTorch(app.Home));
+            }
+        }
+
+        [Fact]
+        public void LightTestRefusesAShortOrNonNumericPin()
+        {
+            using var app = OpenLightTest();
+            app.Do("tap Send");
+            app.Do("set 1 12");
+            Assert.Contains(Localization.PinDialogTooShortEntry, app.Do("tap OK"));
+            app.Do("tap OK");
+            app.Do("tap Send");
+            app.Do("set 1 abc");
+            Assert.Contains(Localization.GenericError, app.Do("tap OK"));
+            Assert.DoesNotContain("[Allow] [Deny]", app.Screen);
+        }
+
+        [Fact]
+        public void FinishedDuringASendPutsTheTorchOut()
+        {
+            using var app = OpenLightSettings();
+            SendProfile(app);
+            app.Do("tap Allow");
+            app.Do("wait 1");
+
+            Assert.Contains("[torch]", app.Do("tap " + Localization.PushVlpFinishedButton));
+            string log = Path.Combine(app.Home, ".zalviren", "torch-switches.log");
+            int switches = File.ReadAllLines(log).Length;
+            app.Do("wait 1");
+            Assert.Equal(switches, File.ReadAllLines(log).Length);
+            Assert.True(switches < 100);
         }
 
         // ---- rules

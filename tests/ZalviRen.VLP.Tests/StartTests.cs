@@ -55,6 +55,7 @@ namespace ZalviRen.VLP.Tests
         {
             using var app = AppSession.Start();
             app.SignIn("dana");
+            app.Do("wait 1");
             app.Do("tap Edit");
             string moved = app.Do("tap ic_up");
 

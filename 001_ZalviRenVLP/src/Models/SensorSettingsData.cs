@@ -178,11 +178,6 @@ namespace ZalviRen.VLP.Models
                 // Positions changed, so the UI flags are worked out again.
                 ReorderUtils.SetupUIFlags(settings);
             }
-            else
-            {
-                // Nothing saved: the list is built again in the default order, as SensorsData does.
-                getSetting(sensorType)?.Remove(sensorId);
-            }
 
             // This is set even when orders is empty, so an empty saved order still counts as
             // applied for this sensor.

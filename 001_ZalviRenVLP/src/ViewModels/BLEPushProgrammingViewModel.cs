@@ -179,7 +179,10 @@ namespace ZalviRen.VLP.ViewModels
             IsEmptyList = false;
 
             if (!await checkBleAvailable())
+            {
+                IsEmptyList = true;
                 return;
+            }
 
             if (adapter.IsScanningDevices)
             {

@@ -63,7 +63,6 @@ namespace ZalviRen.VLP.ViewModels
             }
             catch (Exception e)
             {
-                System.Console.Error.WriteLine("DEBUGC " + e);
                 view?.OnError(e, dialogOnError);
             }
             finally

@@ -17,7 +17,6 @@ namespace Android.App
         private View view;
         private string[] items;
         private EventHandler<DialogClickEventArgs> itemsHandler;
-        private bool cancelable = true;
         // Shown left to right as Android lays them out: neutral, negative, positive.
         private readonly SortedDictionary<int, (string Text, EventHandler<DialogClickEventArgs> Handler)> buttons =
             new SortedDictionary<int, (string, EventHandler<DialogClickEventArgs>)>();
@@ -94,11 +93,7 @@ namespace Android.App
             return false;
         }
 
-        void IPhoneWindow.Back()
-        {
-            if (cancelable)
-                Cancel();
-        }
+        void IPhoneWindow.Back() => Cancel();
 
         public class Builder
         {
@@ -123,12 +118,6 @@ namespace Android.App
             public Builder SetView(View view)
             {
                 dialog.view = view;
-                return this;
-            }
-
-            public Builder SetCancelable(bool cancelable)
-            {
-                dialog.cancelable = cancelable;
                 return this;
             }
 

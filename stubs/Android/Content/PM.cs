@@ -9,12 +9,6 @@ namespace Android.Content.PM
     [Flags]
     public enum ConfigChanges
     {
-        Mcc = 0x1,
-        Mnc = 0x2,
-        Locale = 0x4,
-        Touchscreen = 0x8,
-        Keyboard = 0x10,
-        KeyboardHidden = 0x20,
         Navigation = 0x40,
         Orientation = 0x80,
         ScreenLayout = 0x100,
@@ -29,7 +23,6 @@ namespace Android.Content.PM
     public enum ScreenOrientation
     {
         Unspecified = -1,
-        Landscape = 0,
         Portrait = 1
     }
 

@@ -22,12 +22,9 @@ namespace FFImageLoading.Forms.Platform
 {
     public static class CachedImageRenderer
     {
-        public static bool IsInitialized { get; private set; }
-
-        /// <summary>Readies CachedImage for the platform; the text screen draws no images.</summary>
+        /// <summary>Registers CachedImage's Android renderer; the text screen draws no images, so there is none.</summary>
         public static void Init(bool? enableFastRenderer)
         {
-            IsInitialized = true;
         }
     }
 }

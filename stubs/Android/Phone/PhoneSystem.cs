@@ -40,8 +40,6 @@ namespace ZalviRen.Phone
         /// <summary>The activity's label (ActivityAttribute), as the launcher and prompts show it.</summary>
         public static string AppLabel { get; private set; }
 
-        public static event Action<Activity> ActivityDestroyed;
-
         public static void Launch(Type activityType, Bundle savedInstanceState = null)
         {
             var attribute = (ActivityAttribute)Attribute.GetCustomAttribute(activityType, typeof(ActivityAttribute));
@@ -129,7 +127,6 @@ namespace ZalviRen.Phone
             activity.PerformDestroy();
             // The activity's own dialogs go with it; system prompts stay.
             windows.RemoveAll(w => w is AlertDialog);
-            ActivityDestroyed?.Invoke(activity);
         }
 
         internal static void RequestPermissions(Activity activity, string[] permissions, int requestCode)

@@ -10,7 +10,8 @@
 // - the PIN characteristic takes the PIN as ASCII digits; a wrong PIN is refused, and only after
 //   the right one does the fixture accept other writes.
 // Every accepted write is printed as "[fixture NAME] <characteristic> = <bytes>" and kept in
-// $HOME/.zalviren/ble-fixtures.json, so a renamed fixture keeps its name; reads answer from it.
+// $HOME/.zalviren/ble-fixtures.json, so a renamed fixture keeps its name; reads answer from what
+// was written, else from the data file.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -76,6 +77,7 @@ namespace Plugin.BLE
         readonly string pin;
         readonly bool canRename;
         readonly Dictionary<string, byte[]> values = new Dictionary<string, byte[]>();
+        readonly Dictionary<string, byte[]> written = new Dictionary<string, byte[]>();
         readonly List<FixtureCharacteristic> characteristics;
 
         // The link: reset on every connection.
@@ -106,7 +108,7 @@ namespace Plugin.BLE
             if (saved != null)
             {
                 foreach (var p in saved.Properties())
-                    values[p.Name] = Hex.Decode((string)p.Value);
+                    values[p.Name] = written[p.Name] = Hex.Decode((string)p.Value);
             }
 
             characteristics = characteristicNames.Select(c => new FixtureCharacteristic(this, c.Key, c.Value)).ToList();
@@ -205,7 +207,7 @@ namespace Plugin.BLE
                     {
                         if (!unlocked || (uuid == DeviceName && !canRename))
                             return false;
-                        values[uuid] = plain;
+                        values[uuid] = written[uuid] = plain;
                         saveState();
                     }
                     print(characteristic, plain);
@@ -282,7 +284,7 @@ namespace Plugin.BLE
             lock (statePath)
             {
                 JObject state = loadState();
-                state[originalName] = new JObject(values.Select(v => new JProperty(v.Key, Hex.ToHexString(v.Value))));
+                state[originalName] = new JObject(written.Select(v => new JProperty(v.Key, Hex.ToHexString(v.Value))));
                 Directory.CreateDirectory(Path.GetDirectoryName(statePath));
                 File.WriteAllText(statePath, state.ToString());
             }

@@ -1,0 +1,213 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+using ZalviRen.VLP.Strings;
+
+namespace ZalviRen.VLP.Tests
+{
+    /// <summary>
+    /// Profiles: save, list, overview, duplicate, delete, program a saved one, and the sync that
+    /// brings them to another phone; then the rules they rest on.
+    /// </summary>
+    public class ProfileTests
+    {
+        /// <summary>
+        /// Signs in and saves the dimming wall sensor's light settings (PIN 123, 5 min, high trim
+        /// 70) as "Office" from the push page, which is then shown.
+        /// </summary>
+        internal static AppSession SaveOffice(AppSession app = null)
+        {
+            app = app ?? AppSession.Start();
+            app.SignIn("alice");
+            app.Do("tap Wall mount dimming");
+            app.Do("set 1 123");
+            app.Do("set 3 on");
+            app.Do("set 3 5 min");
+            app.Do("set 5 on");
+            app.Do("set 5 70");
+            app.Do("tap Start");
+            Assert.Contains("[" + Localization.Save + "] (disabled)", app.Do("tap " + Localization.SaveProfile));
+            app.Do("set 1 Office");
+            app.Do("tap " + Localization.Save);
+            return app;
+        }
+
+        static string OpenProfiles(AppSession app)
+        {
+            app.Do("menu");
+            app.Do("tap " + Localization.NavigationTargetProfiles);
+            return app.Do("wait 1");
+        }
+
+        /// <summary>The Profiles tab of a sensor's settings page opens the selector first.</summary>
+        internal static string Selector(AppSession app)
+        {
+            app.Do("tap " + Localization.SensorSettingsTabProfiles);
+            return app.Do("wait 1");
+        }
+
+        static string Overview(AppSession app, string name)
+        {
+            app.Do("tap " + name);
+            return app.Do("wait 1");
+        }
+
+        // ---- jobs
+
+        [Fact]
+        public void SaveNamesTheProgrammedSettingsAndReturnsToThePushPage()
+        {
+            using var app = SaveOffice();
+            Assert.Contains(Localization.PushVlpDescription, app.Do("wait 1"));
+
+            Assert.Contains("- Office", OpenProfiles(app));
+        }
+
+        [Fact]
+        public void TheListGroupsProfilesBySensorAndTheOverviewShowsTheValues()
+        {
+            using var app = SaveOffice();
+
+            Assert.Contains("## WSX PDT D / MW Series\n- Office", OpenProfiles(app).Replace("\r", ""));
+            string overview = Overview(app, "Office");
+            Assert.Contains("123", overview);
+            Assert.Contains("5 min", overview);
+            Assert.Contains("70%", overview);
+        }
+
+        [Fact]
+        public void DeleteAfterConfirmingPopsTheOverviewAndTheListDropsTheProfile()
+        {
+            using var app = SaveOffice();
+            OpenProfiles(app);
+            Overview(app, "Office");
+
+            Assert.Contains(Localization.DeleteProfileDialogDescription, app.Do("tap " + Localization.Delete));
+            app.Do("tap " + Localization.Delete);
+            string list = app.Do("wait 1");
+            Assert.Contains("== " + Localization.ProfileListSubtitle + " ==", list);
+            Assert.DoesNotContain("Office", list);
+        }
+
+        [Fact]
+        public void DuplicateSavesAnEditedCopyAndEachProfileLoadsItsOwnSettings()
+        {
+            using var app = SaveOffice();
+            OpenProfiles(app);
+            Overview(app, "Office");
+            app.Do("tap " + Localization.Duplicate);
+            app.Do("wait 1");
+            app.Do("set 1 Office 2");
+            app.Do("set 6 40");
+            app.Do("tap " + Localization.SaveNewProfile);
+
+            string list = app.Do("wait 1");
+            Assert.Contains("- Office\n- Office 2", list.Replace("\r", ""));
+            Assert.Contains("40%", Overview(app, "Office 2"));
+            app.Do("back");
+            Assert.Contains("70%", Overview(app, "Office"));
+        }
+
+        [Fact]
+        public void ProfilesFollowTheUserToANewPhone()
+        {
+            string backend;
+            using (var app = SaveOffice())
+            {
+                app.Do("wait 1");
+                backend = File.ReadAllText(Path.Combine(app.Home, ".zalviren", "backend-state.json"));
+            }
+
+            // A new phone: only the backend's state comes along.
+            string home = Directory.CreateTempSubdirectory("zalviren-home-").FullName;
+            Directory.CreateDirectory(Path.Combine(home, ".zalviren"));
+            File.WriteAllText(Path.Combine(home, ".zalviren", "backend-state.json"), backend);
+            using var phone = AppSession.Start(home);
+            phone.SignIn("alice");
+
+            Assert.Contains("- Office", OpenProfiles(phone));
+            Assert.Contains("70%", Overview(phone, "Office"));
+        }
+
+        // ---- rules
+
+        [Fact]
+        public void ANameAlreadyUsedInAnyCaseIsRefused()
+        {
+            using var app = SaveOffice();
+            app.Do("tap " + Localization.SaveProfile);
+            app.Do("set 1 oFFICE");
+
+            Assert.Contains(Localization.ErrorDuplicateProfile, app.Do("tap " + Localization.Save));
+        }
+
+        [Fact]
+        public void TheSelectorListsOnlyTheSensorsProfilesOfTheProgrammingType()
+        {
+            using var app = AppSession.Start();
+            app.SignIn("alice");
+            app.Do("tap Integrated end mount");
+            app.Do("tap " + Localization.DeviceTypeVLP);
+            app.Do("set 1 123");
+            app.Do("tap Start");
+            app.Do("tap " + Localization.SaveProfile);
+            app.Do("set 1 Hall");
+            app.Do("tap " + Localization.Save);
+            app.Do("back");
+            app.Do("back");
+
+            app.Do("tap " + Localization.DeviceTypeBLE);
+            Assert.DoesNotContain("Hall", Selector(app));
+            app.Do("back");
+            app.Do("back");
+            app.Do("tap " + Localization.DeviceTypeVLP);
+            Assert.Contains("- Hall", Selector(app));
+            app.Do("back");
+            app.Do("back");
+            app.Do("back");
+            app.Do("tap Wall mount dimming");
+            Assert.DoesNotContain("Hall", Selector(app));
+        }
+    }
+
+    /// <summary>
+    /// Programming a saved profile flashes the torch, so it runs in the light tests' collection.
+    /// </summary>
+    [Collection(nameof(LightTests))]
+    public class ProfileProgrammingTests
+    {
+        [Fact]
+        public void ASelectedProfileIsLoadedInFullAndItsSettingsAreFlashed()
+        {
+            using var app = ProfileTests.SaveOffice();
+            app.Do("back");
+            app.Do("back");
+            app.Do("tap Wall mount dimming");
+            ProfileTests.Selector(app);
+            app.Do("tap Office");
+            string presets = app.Do("wait 1");
+            Assert.Contains("5 min", presets);
+            Assert.Contains("70%", presets);
+            app.Do("tap Start");
+            app.Do("tap " + Localization.PushVlpSend);
+            app.Do("tap Allow");
+            for (int i = 0; i < 120 && !app.Screen.Contains("[torch]"); i++)
+                app.Do("wait 0.5");
+
+            // Sync, unlock with 123, then a group of the two settings (trim high 7, delay 2).
+            Assert.Equal(new byte[] { 1, 0, 0, 0, 2, 0x7B, 0, 0, 4, 2, 0, 0, 0x0F, 7, 0, 0, 7, 2, 0, 0 }, DecodeTorch(app.Home));
+        }
+
+        /// <summary>Each on/off pair of the torch log is a bit: on over 90 ms is a 1, LSB first.</summary>
+        static byte[] DecodeTorch(string home)
+        {
+            var times = File.ReadAllLines(Path.Combine(home, ".zalviren", "torch-switches.log")).Select(l => long.Parse(l.Split(' ')[0])).ToArray();
+            var bytes = new byte[times.Length / 16];
+            for (int bit = 0; bit < bytes.Length * 8; bit++)
+                if (times[2 * bit + 1] - times[2 * bit] > 90)
+                    bytes[bit / 8] |= (byte)(1 << (bit % 8));
+            return bytes;
+        }
+    }
+}
