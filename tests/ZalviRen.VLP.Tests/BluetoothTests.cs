@@ -43,9 +43,7 @@ namespace ZalviRen.VLP.Tests
             app.SignIn("alice");
             openPushPage(app);
             app.Do("tap Select all");
-            string screen = app.Do("tap Send to selected devices");
-            for (int i = 0; i < 10 && !screen.Contains("fixtures programmed"); i++)
-                screen += app.Do("wait 1");
+            string screen = doUntil(app, "tap Send to selected devices", "fixtures programmed");
 
             Assert.Contains("[fixture ZR-Hall-01] pin = 31 32 33 34 35 36", screen);
             Assert.Contains("[fixture ZR-Hall-01] trim high = 08", screen);
@@ -64,7 +62,7 @@ namespace ZalviRen.VLP.Tests
             app.SignIn("alice");
             openPushPage(app);
 
-            Assert.Contains("[fixture ZR-Hall-01] identify = 01", app.Do("tap Identify"));
+            Assert.Contains("[fixture ZR-Hall-01] identify = 01", doUntil(app, "tap Identify", "identify ="));
         }
 
         [Fact]
@@ -79,7 +77,7 @@ namespace ZalviRen.VLP.Tests
             waitForFixtures(app, "tap Start");
             app.Do("set 2 on");
 
-            string screen = app.Do("tap Send to selected devices");
+            string screen = doUntil(app, "tap Send to selected devices", "fixtures programmed");
             Assert.Contains("[fixture ZR-Office-02] factory reset = 01", screen);
             Assert.DoesNotContain("[fixture ZR-Hall-01] factory reset", screen);
         }
@@ -94,7 +92,7 @@ namespace ZalviRen.VLP.Tests
             waitForFixtures(app, "tap Get diagnostics");
             app.Do("tap Diagnostics");
             app.Do("set 1 123456");
-            string screen = app.Do("tap OK");
+            string screen = doUntil(app, "tap OK", "Read at");
 
             Assert.Contains("Fixture diagnostics", screen);
             foreach (var value in new[] { "ZR-Hall-01", "1234", "41", "2.1.0.5", "BLE 1.8", "1.0.4.0", "SH-2041", "SN-119", "Read at" })
@@ -124,10 +122,10 @@ namespace ZalviRen.VLP.Tests
                 openPushPage(app);
                 app.Do("tap ic_arrow");
                 app.Do("set 1 Kitchen");
-                string screen = app.Do("tap Done");
+                string screen = doUntil(app, "tap Done", "[Kitchen]");
 
                 Assert.Contains("[fixture ZR-Hall-01] device name = 4B 69 74 63 68 65 6E", screen);
-                Assert.Contains("[Kitchen]", app.Do("tap Refresh"));
+                Assert.Contains("[Kitchen]", waitForFixtures(app, "tap Refresh"));
             }
             using (var app = AppSession.Start(home))
             {
@@ -144,7 +142,7 @@ namespace ZalviRen.VLP.Tests
             waitForFixtures(app, "tap Not sure");
             app.Do("tap Identify");
             app.Do("set 1 123456");
-            Assert.Contains("[fixture ZR-Hall-01] identify = 01", app.Do("tap OK"));
+            Assert.Contains("[fixture ZR-Hall-01] identify = 01", doUntil(app, "tap OK", "identify ="));
 
             Assert.Contains("HALEON / LSX Series - Bluetooth", app.Do("tap My sensor is listed"));
             app.Do("back");
@@ -167,6 +165,15 @@ namespace ZalviRen.VLP.Tests
             string screen = app.Do(command);
             for (int i = 0; i < 10 && !screen.Contains("ZR-Garage-03") && !screen.Contains("-- Error --"); i++)
                 screen = app.Do("wait 0.5");
+            return screen;
+        }
+
+        /// <summary>The command, then waits until the text shows; returns all that was printed meanwhile.</summary>
+        private static string doUntil(AppSession app, string command, string text)
+        {
+            string screen = app.Do(command);
+            for (int i = 0; i < 10 && !screen.Contains(text); i++)
+                screen += app.Do("wait 1");
             return screen;
         }
 

@@ -65,7 +65,8 @@ namespace ZalviRen.VLP.Tests
                 app.Do("tap Edit");
                 app.Do("tap WSX PDT Series > ic_down");
                 app.Do("tap CM, CMR Series > ic_minus");
-                string screen = app.Do("tap Save");
+                app.Do("tap Save");
+                string screen = app.Do("wait 1");
                 Assert.Contains("[Edit]", screen);
                 AssertOrder(screen, "WSX PDT D / MW Series", "WSX PDT Series", "LSXR Series");
                 Assert.DoesNotContain("CM, CMR Series", screen);
@@ -91,6 +92,7 @@ namespace ZalviRen.VLP.Tests
                 Directory.CreateDirectory(Path.Combine(app.Home, ".zalviren"));
                 File.Copy(Path.Combine(home, ".zalviren", "backend-state.json"), Path.Combine(app.Home, ".zalviren", "backend-state.json"));
                 app.SignIn("alice");
+                app.Do("wait 1");
                 string screen = SensorList(app).Screen;
                 AssertOrder(screen, "WSX PDT D / MW Series", "WSX PDT Series", "LSXR Series");
                 Assert.DoesNotContain("CM, CMR Series", screen);
@@ -174,7 +176,8 @@ namespace ZalviRen.VLP.Tests
                 app.Do("tap Edit");
                 app.Do("tap ic_down");
                 app.Do("tap ic_minus");
-                var screen = Lines(app.Do("tap Save"));
+                app.Do("tap Save");
+                var screen = Lines(app.Do("wait 1"));
                 Assert.DoesNotContain("Testing", screen);
             }
             using (var app = AppSession.Start(home))

@@ -48,11 +48,14 @@ namespace ZalviRen.VLP.Tests
             app.SignIn("alice");
 
             Assert.Contains("[My Account]", app.Do("menu"));
-            Assert.Contains("== " + Localization.ProfileListSubtitle + " ==", app.Do("tap Profiles"));
+            app.Do("tap Profiles");
+            Assert.Contains("== " + Localization.ProfileListSubtitle + " ==", app.Do("wait 0.5"));
             app.Do("menu");
-            Assert.Contains("== " + Localization.AboutTitle + " ==", app.Do("tap About"));
+            app.Do("tap About");
+            Assert.Contains("== " + Localization.AboutTitle + " ==", app.Do("wait 0.5"));
             app.Do("menu");
-            Assert.Contains(MainScreen, app.Do("tap Sensors"));
+            app.Do("tap Sensors");
+            Assert.Contains(MainScreen, app.Do("wait 0.5"));
             app.Do("menu");
             Assert.Contains("[Sign up]", app.Do("tap Sign out"));
         }
@@ -63,8 +66,9 @@ namespace ZalviRen.VLP.Tests
             using var app = AppSession.Start();
             app.SignIn("dana");
             app.Do("menu");
+            app.Do("tap My Account");
 
-            string account = app.Do("tap My Account");
+            string account = app.Do("wait 0.5");
             Assert.Contains("Surname\nDraper\nGiven name\nDana\nDisplay name\nDana Draper\nEmail\ndana@example.com\n", account);
             Assert.Contains("Policy: B2C_1_Profile", app.Do("tap Edit profile"));
             app.Do("set 1 dana");

@@ -59,8 +59,8 @@ namespace ZalviRen.Phone
         }
 
         /// <summary>
-        /// Waits until no work has been queued or run for idleMs (or capMs have passed), so the
-        /// screen is read after the app has settled.
+        /// Waits until neither the main thread nor the thread pool has had work for idleMs (or
+        /// capMs have passed), so the screen is read after the app has settled.
         /// </summary>
         public static void WaitIdle(int idleMs, int capMs)
         {
@@ -68,7 +68,12 @@ namespace ZalviRen.Phone
             while (clock.ElapsedMilliseconds - start < capMs)
             {
                 Thread.Sleep(10);
-                if (Volatile.Read(ref pending) == 0 && clock.ElapsedMilliseconds - Interlocked.Read(ref lastWork) >= idleMs)
+                ThreadPool.GetAvailableThreads(out int available, out _);
+                ThreadPool.GetMaxThreads(out int max, out _);
+                if (clock.ElapsedMilliseconds - start > 4900) Console.Error.WriteLine("busy=" + (max - available) + " pending=" + ThreadPool.PendingWorkItemCount + " threads=" + ThreadPool.ThreadCount);
+                if (available < max || ThreadPool.PendingWorkItemCount > 0)
+                    Interlocked.Exchange(ref lastWork, clock.ElapsedMilliseconds);
+                else if (Volatile.Read(ref pending) == 0 && clock.ElapsedMilliseconds - Interlocked.Read(ref lastWork) >= idleMs)
                     return;
             }
         }

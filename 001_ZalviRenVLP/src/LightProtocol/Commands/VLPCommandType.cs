@@ -4,7 +4,7 @@ namespace ZalviRen.VLP.LightProtocol.Commands
     /// The first byte of every VLP frame. A frame is four bytes: this type, then three payload
     /// bytes, unused ones 0. Settings carry their value in the second byte, a PIN goes into the
     /// second and third bytes (low byte first), and a message group is a header frame holding the
-    /// number of grouped frames, followed by those frames.
+    /// number of grouped commands, followed by their frames.
     /// </summary>
     public enum VLPCommandType : byte
     {
