@@ -24,6 +24,8 @@ namespace ZalviRen.Host
                 Console.Out.Write("== app crashed: " + e.GetType().Name + ": " + e.Message + " ==\n" + EndOfScreen + "\n");
                 Environment.Exit(1);
             };
+            // The app's personal folder (Environment.SpecialFolder.Personal), as a phone has it.
+            System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + "/Documents");
             MainThread.Start();
             Type launcher = Assembly.Load("ZalviRen.VLP.Droid").GetTypes()
                 .First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);

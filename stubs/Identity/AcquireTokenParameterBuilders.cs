@@ -30,7 +30,7 @@ namespace Microsoft.Identity.Client
 
         public Task<AuthenticationResult> ExecuteAsync()
         {
-            return Task.Run(execute);
+            return execute();
         }
     }
 

@@ -55,7 +55,7 @@ namespace Microsoft.Identity.Client
 
         public AcquireTokenSilentParameterBuilder AcquireTokenSilent(IEnumerable<string> scopes, IAccount account)
         {
-            return new AcquireTokenSilentParameterBuilder(() =>
+            return new AcquireTokenSilentParameterBuilder(async () =>
             {
                 if (account == null)
                 {
@@ -66,7 +66,7 @@ namespace Microsoft.Identity.Client
                 {
                     throw new MsalUiRequiredException("invalid_grant", "The account " + account.Username + " no longer exists.");
                 }
-                return Task.FromResult(result);
+                return result;
             });
         }
 

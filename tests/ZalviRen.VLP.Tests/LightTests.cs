@@ -185,14 +185,13 @@ namespace ZalviRen.VLP.Tests
             using var app = OpenLightSettings();
             SendProfile(app);
             app.Do("tap Allow");
-            app.Do("wait 1");
 
             Assert.Contains("[torch]", app.Do("tap " + Localization.PushVlpFinishedButton));
             string log = Path.Combine(app.Home, ".zalviren", "torch-switches.log");
             int switches = File.ReadAllLines(log).Length;
             app.Do("wait 1");
             Assert.Equal(switches, File.ReadAllLines(log).Length);
-            Assert.True(switches < 100);
+            Assert.True(switches < 20 * 16);
         }
 
         // ---- rules

@@ -2,6 +2,7 @@
 // work in order, and its SynchronizationContext sends async continuations back to it.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.ExceptionServices;
 using System.Threading;
@@ -59,21 +60,24 @@ namespace ZalviRen.Phone
         }
 
         /// <summary>
-        /// Waits until neither the main thread nor the thread pool has had work for idleMs (or
-        /// capMs have passed), so the screen is read after the app has settled.
+        /// Waits until the main thread's queue is empty and, for the last idleMs, the app has used
+        /// under a tenth of that time on the processor (or capMs have passed), so the screen is read
+        /// after the app has settled, background work included.
         /// </summary>
         public static void WaitIdle(int idleMs, int capMs)
         {
             long start = clock.ElapsedMilliseconds;
+            var samples = new Queue<(long Time, double Cpu)>();
             while (clock.ElapsedMilliseconds - start < capMs)
             {
                 Thread.Sleep(10);
-                ThreadPool.GetAvailableThreads(out int available, out _);
-                ThreadPool.GetMaxThreads(out int max, out _);
-                if (clock.ElapsedMilliseconds - start > 4900) Console.Error.WriteLine("busy=" + (max - available) + " pending=" + ThreadPool.PendingWorkItemCount + " threads=" + ThreadPool.ThreadCount);
-                if (available < max || ThreadPool.PendingWorkItemCount > 0)
-                    Interlocked.Exchange(ref lastWork, clock.ElapsedMilliseconds);
-                else if (Volatile.Read(ref pending) == 0 && clock.ElapsedMilliseconds - Interlocked.Read(ref lastWork) >= idleMs)
+                long now = clock.ElapsedMilliseconds;
+                double cpu = Environment.CpuUsage.TotalTime.TotalMilliseconds;
+                samples.Enqueue((now, cpu));
+                while (samples.Count > 1 && now - samples.Peek().Time > idleMs)
+                    samples.Dequeue();
+                bool windowFull = now - start >= idleMs && now - Interlocked.Read(ref lastWork) >= 10;
+                if (windowFull && Volatile.Read(ref pending) == 0 && cpu - samples.Peek().Cpu < idleMs / 10.0)
                     return;
             }
         }
