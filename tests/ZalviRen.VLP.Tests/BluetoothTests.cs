@@ -129,6 +129,8 @@ namespace ZalviRen.VLP.Tests
             }
             using (var app = AppSession.Start(home))
             {
+                for (int i = 0; i < 20 && !app.Screen.Contains("== [logo] =="); i++)
+                    app.Do("wait 0.5");
                 Assert.Contains("[Kitchen]", openPushPage(app));
             }
         }

@@ -158,7 +158,9 @@ namespace ZalviRen.VLP.Tests
             app.Do("back");
 
             app.Do("tap " + Localization.DeviceTypeBLE);
-            Assert.DoesNotContain("Hall", Selector(app));
+            string bluetooth = Selector(app);
+            Assert.Contains(Localization.ProfileListTitle, bluetooth);
+            Assert.DoesNotContain("Hall", bluetooth);
             app.Do("back");
             app.Do("back");
             app.Do("tap " + Localization.DeviceTypeVLP);
@@ -167,7 +169,9 @@ namespace ZalviRen.VLP.Tests
             app.Do("back");
             app.Do("back");
             app.Do("tap Wall mount dimming");
-            Assert.DoesNotContain("Hall", Selector(app));
+            string otherSensor = Selector(app);
+            Assert.Contains(Localization.ProfileListTitle, otherSensor);
+            Assert.DoesNotContain("Hall", otherSensor);
         }
     }
 
