@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -16,9 +15,9 @@ namespace ZalviRen.VLP.Tests
         /// Signs in and saves the dimming wall sensor's light settings (PIN 123, 5 min, high trim
         /// 70) as "Office" from the push page, which is then shown.
         /// </summary>
-        internal static AppSession SaveOffice(AppSession app = null)
+        internal static AppSession SaveOffice()
         {
-            app = app ?? AppSession.Start();
+            var app = AppSession.Start();
             app.SignIn("alice");
             app.Do("tap Wall mount dimming");
             app.Do("set 1 123");
