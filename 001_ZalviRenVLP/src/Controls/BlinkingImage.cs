@@ -38,8 +38,9 @@ namespace ZalviRen.VLP.Controls
             await Task.Run(async () =>
             {
                 // The loop exits after the current fade pair once the image is hidden, leaving
-                // opacity at 1.
-                while (animate)
+                // opacity at 1. With the phone's animations off a fade ends at once, so the loop
+                // would never give the main thread back: then the image stays still.
+                while (animate && Xamarin.Forms.Internals.Ticker.Default.SystemEnabled)
                 {
                     await this.FadeTo(0f);
 
