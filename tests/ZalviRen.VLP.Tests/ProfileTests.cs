@@ -109,6 +109,31 @@ namespace ZalviRen.VLP.Tests
         }
 
         [Fact]
+        public void DuplicatingAProfileWithAutomaticCalibrationKeepsIt()
+        {
+            using var app = AppSession.Start();
+            app.SignIn("alice");
+            app.Do("tap " + Localization.SensorNameWallMountOnOff);
+            app.Do("set 1 123");
+            app.Do("set 4 on");
+            app.Do("set 4 " + Localization.PhotoCellModeInhibitOnly);
+            app.Do("set 7 on");
+            app.Do("tap Start");
+            app.Do("tap " + Localization.SaveProfile);
+            app.Do("set 1 Auto");
+            app.Do("tap " + Localization.Save);
+            OpenProfiles(app);
+            Overview(app, "Auto");
+            app.Do("tap " + Localization.Duplicate);
+            app.Do("wait 1");
+            app.Do("set 1 Auto 2");
+            app.Do("tap " + Localization.SaveNewProfile);
+
+            Assert.Contains("- Auto\n- Auto 2", app.Do("wait 1").Replace("\r", ""));
+            Assert.Contains(Localization.SettingsCalibrationAuto + "\n" + Localization.SettingsCalibrationAutoEnable, Overview(app, "Auto 2").Replace("\r", ""));
+        }
+
+        [Fact]
         public void ProfilesFollowTheUserToANewPhone()
         {
             string backend;

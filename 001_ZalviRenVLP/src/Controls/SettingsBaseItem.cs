@@ -26,8 +26,12 @@ namespace ZalviRen.VLP.Controls
         public static readonly BindableProperty IsInputEnabledProperty =
             BindableProperty.Create(nameof(IsInputEnabled), typeof(bool), typeof(SettingsBaseItem), false, BindingMode.TwoWay);
 
+        /// <summary>
+        /// TwoWay like the template's DisabledGrid.State, whose write-back would otherwise clear a
+        /// one-way binding set on this row.
+        /// </summary>
         public static readonly BindableProperty StateProperty =
-            BindableProperty.Create(nameof(State), typeof(ViewState), typeof(SettingsBaseItem), ViewState.Enabled);
+            BindableProperty.Create(nameof(State), typeof(ViewState), typeof(SettingsBaseItem), ViewState.Enabled, BindingMode.TwoWay);
 
         public SettingsBaseItem()
         {
