@@ -165,6 +165,21 @@ namespace ZalviRen.VLP.Tests
         }
 
         [Fact]
+        public void MovingTheSecurityGroupKeepsTheTypedPinAndResetBringsBackTheDefault()
+        {
+            using var app = AppSession.Start();
+            app.SignIn("alice");
+            app.Do("tap LSXR Series");
+            app.Do("set 1 456");
+            app.Do("tap Edit");
+            app.Do("tap ic_down");
+            app.Do("tap Save");
+            Assert.Contains("#2 entry \"PIN\": 456", Lines(app.Do("wait 1")));
+            Assert.Contains("[Start]", Lines(app.Screen));
+            Assert.Contains("#2 entry \"PIN\":", Lines(app.Do("tap Reset")));
+        }
+
+        [Fact]
         public void HiddenSettingGroupsStayHiddenAfterARestart()
         {
             string home;

@@ -49,9 +49,17 @@ namespace ZalviRen.VLP.Controls
             entry.Text = PinDefault;
         }
 
+        /// <summary>
+        /// Fills the entry when the page first binds it; a row taken out of the page and put back
+        /// (reorder, hide) loses and regains its binding context and keeps what the user typed.
+        /// </summary>
         private static void OnPinDefaultChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            ((SettingsPinItem)bindable).reset();
+            SettingsPinItem item = (SettingsPinItem)bindable;
+            if (item.entry.Text == null)
+            {
+                item.reset();
+            }
         }
     }
 }
