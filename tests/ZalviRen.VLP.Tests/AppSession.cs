@@ -16,6 +16,12 @@ namespace ZalviRen.VLP.Tests
         /// <summary>The line the host prints after each screen.</summary>
         public const string EndOfScreen = ">";
 
+        /// <summary>The title line of the main screen, the sensor list shown after sign-in.</summary>
+        public const string MainScreen = "== [logo] ==";
+
+        /// <summary>The host program, built into this test project's output folder with its data files.</summary>
+        private static readonly string hostDll = Path.Combine(AppContext.BaseDirectory, "ZalviRen.Host.dll");
+
         private static readonly TimeSpan ScreenTimeout = TimeSpan.FromSeconds(60);
         private static readonly List<string> createdHomes = new List<string>();
 
@@ -48,9 +54,9 @@ namespace ZalviRen.VLP.Tests
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
                 UseShellExecute = false,
-                WorkingDirectory = Path.GetDirectoryName(HostDll())
+                WorkingDirectory = AppContext.BaseDirectory
             };
-            startInfo.ArgumentList.Add(HostDll());
+            startInfo.ArgumentList.Add(hostDll);
             startInfo.Environment["HOME"] = home;
             if (env != null)
             {
@@ -76,13 +82,19 @@ namespace ZalviRen.VLP.Tests
             Screen = ReadScreen();
         }
 
-        /// <summary>Starts the app with a fresh, empty home folder (a new install).</summary>
-        public static AppSession Start()
+        /// <summary>A fresh, empty folder, deleted when the test run ends.</summary>
+        public static string NewHome()
         {
             string home = Directory.CreateTempSubdirectory("zalviren-home-").FullName;
             lock (createdHomes)
                 createdHomes.Add(home);
-            return new AppSession(home, null);
+            return home;
+        }
+
+        /// <summary>Starts the app with a fresh, empty home folder (a new install).</summary>
+        public static AppSession Start()
+        {
+            return new AppSession(NewHome(), null);
         }
 
         /// <summary>Starts the app with the given home folder and extra environment variables.</summary>
@@ -110,10 +122,16 @@ namespace ZalviRen.VLP.Tests
             Do("tap Sign in");
             Do("set 1 " + account);
             Do("tap Sign in");
-            for (int i = 0; i < 20 && !Screen.Contains("== [logo] =="); i++)
-                Do("wait 0.5");
-            if (!Screen.Contains("== [logo] =="))
+            if (!WaitForMainScreen().Contains(MainScreen))
                 throw new InvalidOperationException("not signed in as " + account + ":\n" + Screen);
+            return Screen;
+        }
+
+        /// <summary>Waits up to ten seconds for the main screen; returns the last screen.</summary>
+        public string WaitForMainScreen()
+        {
+            for (int i = 0; i < 20 && !Screen.Contains(MainScreen); i++)
+                Do("wait 0.5");
             return Screen;
         }
 
@@ -137,7 +155,7 @@ namespace ZalviRen.VLP.Tests
                 }
                 if (line == EndOfScreen)
                     return screen.ToString();
-                screen.AppendLine(line);
+                screen.Append(line).Append('\n');
             }
         }
 
@@ -170,19 +188,6 @@ namespace ZalviRen.VLP.Tests
                     Kill();
             }
             process.Dispose();
-        }
-
-        /// <summary>The built host program in the Host project's output folder.</summary>
-        private static string HostDll()
-        {
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            string framework = Path.GetFileName(Path.TrimEndingDirectorySeparator(dir.FullName));
-            string configuration = dir.Parent.Name;
-            while (dir != null && !File.Exists(Path.Combine(dir.FullName, "ZalviRenVLP.slnx")))
-                dir = dir.Parent;
-            if (dir == null)
-                throw new FileNotFoundException("repository root (ZalviRenVLP.slnx) not found above " + AppContext.BaseDirectory);
-            return Path.Combine(dir.FullName, "stubs", "Host", "bin", configuration, framework, "ZalviRen.Host.dll");
         }
     }
 }

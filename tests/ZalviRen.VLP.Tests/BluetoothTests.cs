@@ -28,7 +28,7 @@ namespace ZalviRen.VLP.Tests
         [Fact]
         public void WithBluetoothOffTheListSaysItIsNotEnabled()
         {
-            using var app = AppSession.Start(newHome(), new Dictionary<string, string> { { "ZALVIREN_BLUETOOTH", "off" } });
+            using var app = AppSession.Start(AppSession.NewHome(), new Dictionary<string, string> { { "ZALVIREN_BLUETOOTH", "off" } });
             app.SignIn("alice");
             string screen = openPushPage(app);
 
@@ -129,8 +129,7 @@ namespace ZalviRen.VLP.Tests
             }
             using (var app = AppSession.Start(home))
             {
-                for (int i = 0; i < 20 && !app.Screen.Contains("== [logo] =="); i++)
-                    app.Do("wait 0.5");
+                app.WaitForMainScreen();
                 Assert.Contains("[Kitchen]", openPushPage(app));
             }
         }
@@ -179,7 +178,6 @@ namespace ZalviRen.VLP.Tests
             return screen;
         }
 
-        private static string newHome() => System.IO.Directory.CreateTempSubdirectory("zalviren-home-").FullName;
 
         // ---- rules ----
 

@@ -39,7 +39,7 @@ namespace ZalviRen.VLP.Tests
         /// 40 ms a 0, least significant bit first. The sender busy-waits at least the time asked,
         /// so a busy machine only ever stretches a flash: from 120 ms it is a 1.
         /// </summary>
-        static byte[] DecodeTorch(string home)
+        internal static byte[] DecodeTorch(string home)
         {
             string log = Path.Combine(home, ".zalviren", "torch-switches.log");
             if (!File.Exists(log))
@@ -60,7 +60,7 @@ namespace ZalviRen.VLP.Tests
         }
 
         /// <summary>Waits for the send to end (the torch's summary line), returning that screen.</summary>
-        static string WaitForTorch(AppSession app)
+        internal static string WaitForTorch(AppSession app)
         {
             for (int i = 0; i < 120; i++)
             {
@@ -74,7 +74,7 @@ namespace ZalviRen.VLP.Tests
         /// <summary>Signs in, opens the light settings of the dimming wall sensor.</summary>
         static AppSession OpenLightSettings(IDictionary<string, string> env = null)
         {
-            var app = env == null ? AppSession.Start() : AppSession.Start(Directory.CreateTempSubdirectory("zalviren-home-").FullName, env);
+            var app = AppSession.Start(AppSession.NewHome(), env);
             app.SignIn("alice");
             app.Do("tap Wall mount dimming");
             return app;

@@ -68,7 +68,7 @@ namespace ZalviRen.VLP.Tests
         {
             using var app = SaveOffice();
 
-            Assert.Contains("## WSX PDT D / MW Series\n- Office", OpenProfiles(app).Replace("\r", ""));
+            Assert.Contains("## WSX PDT D / MW Series\n- Office", OpenProfiles(app));
             string overview = Overview(app, "Office");
             Assert.Contains("123", overview);
             Assert.Contains("5 min", overview);
@@ -102,7 +102,7 @@ namespace ZalviRen.VLP.Tests
             app.Do("tap " + Localization.SaveNewProfile);
 
             string list = app.Do("wait 1");
-            Assert.Contains("- Office\n- Office 2", list.Replace("\r", ""));
+            Assert.Contains("- Office\n- Office 2", list);
             Assert.Contains("40%", Overview(app, "Office 2"));
             app.Do("back");
             Assert.Contains("70%", Overview(app, "Office"));
@@ -129,8 +129,8 @@ namespace ZalviRen.VLP.Tests
             app.Do("set 1 Auto 2");
             app.Do("tap " + Localization.SaveNewProfile);
 
-            Assert.Contains("- Auto\n- Auto 2", app.Do("wait 1").Replace("\r", ""));
-            Assert.Contains(Localization.SettingsCalibrationAuto + "\n" + Localization.SettingsCalibrationAutoEnable, Overview(app, "Auto 2").Replace("\r", ""));
+            Assert.Contains("- Auto\n- Auto 2", app.Do("wait 1"));
+            Assert.Contains(Localization.SettingsCalibrationAuto + "\n" + Localization.SettingsCalibrationAutoEnable, Overview(app, "Auto 2"));
         }
 
         [Fact]
@@ -144,7 +144,7 @@ namespace ZalviRen.VLP.Tests
             }
 
             // A new phone: only the backend's state comes along.
-            string home = Directory.CreateTempSubdirectory("zalviren-home-").FullName;
+            string home = AppSession.NewHome();
             Directory.CreateDirectory(Path.Combine(home, ".zalviren"));
             File.WriteAllText(Path.Combine(home, ".zalviren", "backend-state.json"), backend);
             using var phone = AppSession.Start(home);
@@ -220,22 +220,10 @@ namespace ZalviRen.VLP.Tests
             app.Do("tap Start");
             app.Do("tap " + Localization.PushVlpSend);
             app.Do("tap Allow");
-            for (int i = 0; i < 120 && !app.Screen.Contains("[torch]"); i++)
-                app.Do("wait 0.5");
+            LightTests.WaitForTorch(app);
 
             // Sync, unlock with 123, then a group of the two settings (trim high 7, delay 2).
-            Assert.Equal(new byte[] { 1, 0, 0, 0, 2, 0x7B, 0, 0, 4, 2, 0, 0, 0x0F, 7, 0, 0, 7, 2, 0, 0 }, DecodeTorch(app.Home));
-        }
-
-        /// <summary>Each on/off pair of the torch log is a bit: on over 90 ms is a 1, LSB first.</summary>
-        static byte[] DecodeTorch(string home)
-        {
-            var times = File.ReadAllLines(Path.Combine(home, ".zalviren", "torch-switches.log")).Select(l => long.Parse(l.Split(' ')[0])).ToArray();
-            var bytes = new byte[times.Length / 16];
-            for (int bit = 0; bit < bytes.Length * 8; bit++)
-                if (times[2 * bit + 1] - times[2 * bit] > 90)
-                    bytes[bit / 8] |= (byte)(1 << (bit % 8));
-            return bytes;
+            Assert.Equal(new byte[] { 1, 0, 0, 0, 2, 0x7B, 0, 0, 4, 2, 0, 0, 0x0F, 7, 0, 0, 7, 2, 0, 0 }, LightTests.DecodeTorch(app.Home));
         }
     }
 }

@@ -13,8 +13,6 @@ namespace ZalviRen.VLP.Tests
     /// </summary>
     public class SignInTests
     {
-        private const string MainScreen = "== [logo] ==";
-
         [Fact]
         public void SignInReachesTheMainScreenAndIsKeptAcrossARestart()
         {
@@ -22,11 +20,11 @@ namespace ZalviRen.VLP.Tests
             using (var app = AppSession.Start())
             {
                 home = app.Home;
-                Assert.Contains(MainScreen, app.SignIn("alice"));
+                Assert.Contains(AppSession.MainScreen, app.SignIn("alice"));
             }
 
             using var again = AppSession.Start(home);
-            Assert.Contains(MainScreen, again.Do("wait 1"));
+            Assert.Contains(AppSession.MainScreen, again.Do("wait 1"));
         }
 
         [Fact]
@@ -38,7 +36,7 @@ namespace ZalviRen.VLP.Tests
             Assert.Contains("Policy: B2C_1_SignUp", app.Do("tap Sign up"));
             app.Do("set 1 bob");
             app.Do("tap Sign in");
-            Assert.Contains(MainScreen, app.Do("wait 1"));
+            Assert.Contains(AppSession.MainScreen, app.Do("wait 1"));
         }
 
         [Fact]
@@ -55,7 +53,7 @@ namespace ZalviRen.VLP.Tests
             Assert.Contains("== " + Localization.AboutTitle + " ==", app.Do("wait 0.5"));
             app.Do("menu");
             app.Do("tap Sensors");
-            Assert.Contains(MainScreen, app.Do("wait 0.5"));
+            Assert.Contains(AppSession.MainScreen, app.Do("wait 0.5"));
             app.Do("menu");
             Assert.Contains("[Sign up]", app.Do("tap Sign out"));
         }
@@ -79,7 +77,7 @@ namespace ZalviRen.VLP.Tests
         [Fact]
         public void ANewerApiVersionSignsOutToTheUpdateRequiredLanding()
         {
-            using var app = AppSession.Start(NewHome(), DataWith("apiVersion", 4));
+            using var app = AppSession.Start(AppSession.NewHome(), DataWith("apiVersion", 4));
 
             Assert.Contains(Localization.NewApiVersionDescription, app.Do("tap Allow"));
             string landing = app.Do("tap " + Localization.NewVersionButton);
@@ -90,7 +88,7 @@ namespace ZalviRen.VLP.Tests
         [Fact]
         public void ANewerAppVersionOnlyGivesTheNotice()
         {
-            using var app = AppSession.Start(NewHome(), DataWith("appVersion", "99.0"));
+            using var app = AppSession.Start(AppSession.NewHome(), DataWith("appVersion", "99.0"));
 
             Assert.Contains(Localization.NewApplicationVersionDescription, app.Do("tap Allow"));
             Assert.Contains("[Sign in]", app.Do("tap " + Localization.NewVersionButton));
@@ -111,7 +109,7 @@ namespace ZalviRen.VLP.Tests
         [Fact]
         public void TheAccountsDataIsPulledAndAnotherAccountStartsWithAnEmptyStore()
         {
-            string home = NewHome();
+            string home = AppSession.NewHome();
             Directory.CreateDirectory(Path.Combine(home, ".zalviren"));
             // Alice has hidden the ceiling mount (sensor 8) on another phone.
             File.WriteAllText(Path.Combine(home, ".zalviren", "backend-state.json"),
@@ -138,7 +136,7 @@ namespace ZalviRen.VLP.Tests
 
             // A new signing key makes the stored token one the backend refuses (401).
             using var again = AppSession.Start(home, DataWith("tokenSigningKey", "a new key"));
-            Assert.Contains(MainScreen, again.Do("wait 2"));
+            Assert.Contains(AppSession.MainScreen, again.Do("wait 2"));
             var settings = JObject.Parse(File.ReadAllText(Path.Combine(home, ".zalviren", "settings.json")));
             Assert.False((bool)settings["AzurePullFailed_0"]);
         }
@@ -165,12 +163,7 @@ namespace ZalviRen.VLP.Tests
             Assert.Contains("Policy: B2C_1_PwdReset", app.Do("tap Forgot password"));
             app.Do("set 1 alice");
             app.Do("tap Sign in");
-            Assert.Contains(MainScreen, app.Do("wait 1"));
-        }
-
-        private static string NewHome()
-        {
-            return Directory.CreateTempSubdirectory("zalviren-home-").FullName;
+            Assert.Contains(AppSession.MainScreen, app.Do("wait 1"));
         }
 
         /// <summary>
@@ -180,7 +173,7 @@ namespace ZalviRen.VLP.Tests
         {
             var data = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "backend-data.json")));
             data[name] = value;
-            string path = Path.Combine(NewHome(), "backend-data.json");
+            string path = Path.Combine(AppSession.NewHome(), "backend-data.json");
             File.WriteAllText(path, data.ToString());
             return new Dictionary<string, string> { ["ZALVIREN_BACKEND_DATA"] = path };
         }

@@ -78,9 +78,7 @@ namespace ZalviRen.VLP.Tests
             }
             using (var again = AppSession.Start(home))
             {
-                for (int i = 0; i < 20 && !again.Screen.Contains("== [logo] =="); i++)
-                    again.Do("wait 0.5");
-                Assert.Equal(RowOrder(original), RowOrder(again.Screen));
+                Assert.Equal(RowOrder(original), RowOrder(again.WaitForMainScreen()));
             }
         }
 
