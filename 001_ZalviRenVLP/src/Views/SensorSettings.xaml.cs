@@ -17,20 +17,16 @@ namespace ZalviRen.VLP.Views
         private SensorSettingsCustomVM customVM;
         private SensorSettingsProfilePresetsVM profilePresetsVM;
         private SensorSettingsFactoryResetVM factoryResetVM;
-        private bool ble;
 
         /// <summary>
         /// Each tab's view is built the first time it is shown and kept.
         /// </summary>
         private View[] pages = new View[3];
-        private int currentPage;
 
         public override string HelpFile { get { return "vlp_legacy"; } }
 
         public SensorSettings(Sensor sensor, bool ble)
         {
-            this.ble = ble;
-
             InitializeComponent();
 
             customVM = new SensorSettingsCustomVM(this, sensor, ble);
@@ -53,7 +49,6 @@ namespace ZalviRen.VLP.Views
         /// </summary>
         public void InflatePage(int page)
         {
-            currentPage = page;
             if (pages[page] == null)
             {
                 pages[page] = createPage(page);
@@ -82,7 +77,7 @@ namespace ZalviRen.VLP.Views
 
         public void SetupToolbar()
         {
-            if (currentPage == 0 && customVM.UIElements != null)
+            if (vm.Page == 0 && customVM.UIElements != null)
             {
                 AddEditToolbarItem(customVM.UIElements.Count);
             }
@@ -106,26 +101,17 @@ namespace ZalviRen.VLP.Views
         }
 
         /// <summary>
-        /// The factory reset tab asks only for the PIN the reset is sent with.
+        /// The factory reset tab asks only for the PIN the reset is sent with: the custom tab's
+        /// Security group, which the factory reset view model never puts in edit mode.
         /// </summary>
         private View createFactoryResetPage()
         {
-            SettingsPinItem pin = ble ? new SettingsPinBleItem() : new SettingsPinItem();
-            pin.SetBinding(SettingsPinItem.PinDefaultProperty, nameof(SensorSettingsFactoryResetVM.PinDefault));
-            pin.SetBinding(SettingsPinItem.PinProperty, nameof(SensorSettingsFactoryResetVM.Pin), BindingMode.OneWayToSource);
-
-            return new StackLayout
-            {
-                BindingContext = factoryResetVM,
-                Spacing = 0,
-                Children =
-                {
-                    new Label { Text = Localization.SensorSettingsSecurity, Style = (Style)Application.Current.Resources["GroupTitle"] },
-                    new BoxView { Style = (Style)Application.Current.Resources["GroupContainerDividerTop"] },
-                    pin,
-                    new BoxView { Style = (Style)Application.Current.Resources["GroupContainerDividerBottom"] }
-                }
-            };
+            bool ble = factoryResetVM.IsBle;
+            SensorSetting pinSetting = new SensorSetting(factoryResetVM.Sensor.Id,
+                ble ? SensorSettingsOrder.SENSOR_TYPE_BLE : SensorSettingsOrder.SENSOR_TYPE_VLP, 9, 0, SensorSettingType.Pin);
+            BaseSensorSetting pin = ble ? (BaseSensorSetting)new SensorSettingPinBle(pinSetting) : new SensorSettingPin(pinSetting);
+            pin.BindingContext = factoryResetVM;
+            return pin;
         }
 
         protected override bool IsEditModeEnabled()
