@@ -14,6 +14,10 @@ namespace ZalviRen.VLP.Bluetooth {
     public static class BLEProfile {
         public const string SERVICE_UUID = "71040000-7686-466d-a0d1-127a092f410c";
 
+        // SERVICE_UUID as advertised: its 16 bytes, least significant first.
+        private static readonly byte[] serviceUuid = Enumerable.Range(0, 16)
+            .Select(i => Convert.ToByte(SERVICE_UUID.Replace("-", "").Substring(i * 2, 2), 16)).Reverse().ToArray();
+
         public class DeviceInfo {
             public string OriginalName { get; set; }
             public string CustomName { get; set; }
@@ -25,9 +29,6 @@ namespace ZalviRen.VLP.Bluetooth {
         /// advertised name differs from the original one.
         /// </summary>
         public static DeviceInfo GetDeviceInfo(string name, IEnumerable<AdvertisementRecord> records) {
-            string hex = SERVICE_UUID.Replace("-", "");
-            byte[] serviceUuid = Enumerable.Range(0, 16).Select(i => Convert.ToByte(hex.Substring(i * 2, 2), 16)).Reverse().ToArray();
-
             if (records == null || !records.Any(r => r.Type == AdvertisementRecordType.UuidsComplete128Bit && r.Data.SequenceEqual(serviceUuid))) {
                 return null;
             }

@@ -5,40 +5,6 @@ namespace ZalviRen.VLP.Utils
 {
     public class BytesUtils
     {
-        /// <summary>
-        /// Left-pads with zero bytes to the given length, e.g. {0x12, 0x34} with length 4 gives {0,
-        /// 0, 0x12, 0x34}.
-        /// </summary>
-        public static byte[] PrependZeros(byte[] data, int length)
-        {
-            // Input that is already long enough is returned as the same array, not copied or
-            // truncated.
-            if (data.Length >= length)
-                return data;
-
-            byte[] result = new byte[length];
-
-            int dataPos = data.Length - 1;
-            int resultPos = length - 1;
-
-            while (resultPos >= 0)
-            {
-                if (dataPos >= 0)
-                {
-                    result[resultPos] = data[dataPos];
-                }
-                else
-                {
-                    result[resultPos] = 0;
-                }
-
-                resultPos--;
-                dataPos--;
-            }
-
-            return result;
-        }
-
         public static byte[] ConverToLittleEndian(int value)
         {
             // Always yields 4 bytes with the least significant first, e.g. 1 gives {1, 0, 0, 0}.

@@ -12,12 +12,8 @@ namespace ZalviRen.VLP.ViewModels
     /// </summary>
     public class AboutPageVM
     {
-        private AboutPage view;
-
         public AboutPageVM(AboutPage view)
         {
-            this.view = view;
-
             Version = DependencyService.Get<IConfig>().Version;
 
             OpenPrivacyPolicy = new Command(() =>

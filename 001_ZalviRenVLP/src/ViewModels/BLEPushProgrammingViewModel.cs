@@ -78,15 +78,11 @@ namespace ZalviRen.VLP.ViewModels
         public bool IsLoading
         {
             get => isLoading;
-            private set { isLoading = value; notify(nameof(IsLoading)); }
+            private set { isLoading = value; notify(nameof(IsLoading)); notify(nameof(IsScanning)); }
         }
 
-        private bool isScanning;
-        public bool IsScanning
-        {
-            get => isScanning;
-            private set { isScanning = value; notify(nameof(IsScanning)); }
-        }
+        /// <summary>The fixture list is loaded by a scan, so it is scanning while it loads.</summary>
+        public bool IsScanning => IsLoading;
 
         private bool isEmptyList;
         public bool IsEmptyList
@@ -190,14 +186,12 @@ namespace ZalviRen.VLP.ViewModels
             }
 
             IsLoading = true;
-            IsScanning = true;
             await adapter.StartScanningDevicesAsync();
 
             // A newer refresh owns the flags once it started its own scan.
             if (scan == scanNumber)
             {
                 IsLoading = false;
-                IsScanning = false;
                 IsEmptyList = fixtures.Count == 0;
             }
         }

@@ -13,17 +13,12 @@ namespace ZalviRen.VLP.ViewModels
     /// </summary>
     public class DuplicateProfileVM
     {
-        private SensorSettingsCustomVM settingsVM;
-        private SensorSettingsCustomVM pinVM;
         private JalrotraCommand saveProfileCommand;
         private SaveNewProfileLoader saveLoader;
         private string profileName;
 
         public DuplicateProfileVM(IBaseView view, INavigation navigation, SensorSettingsCustomVM settingsVM, SensorSettingsCustomVM pinVM, SaveNewProfileLoader.OnProfileSaved callback)
         {
-            this.settingsVM = settingsVM;
-            this.pinVM = pinVM;
-
             // The page is pushed modally only on iOS (NavigationFactory.PushModal), so the loader
             // pops it the same way.
             saveLoader = new SaveNewProfileLoader(view, navigation, () =>
