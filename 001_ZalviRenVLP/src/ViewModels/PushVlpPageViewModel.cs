@@ -47,9 +47,7 @@ namespace ZalviRen.VLP.ViewModels {
         public ICommand GoHomeCommand {
             get {
                 return new Command(() => {
-                    // Goes back to the root page and skips every page in between. Popping to root
-                    // raises no Popped for this page, so a send in progress is stopped here.
-                    OnPopped();
+                    // Goes back to the root page and skips every page in between.
                     view.Navigation.PopToRootAsync();
                 });
             }

@@ -10,6 +10,16 @@ namespace ZalviRen.VLP.Views
             // Subscribed once per container and never removed, so the handler lives as long as the
             // container.
             this.Popped += JalrotraNavigationPage_Popped;
+            this.PoppedToRoot += JalrotraNavigationPage_PoppedToRoot;
+        }
+
+        /// <summary>
+        /// Popping to root raises no Popped, so every page it took off gets the pop notice here.
+        /// </summary>
+        private void JalrotraNavigationPage_PoppedToRoot(object sender, NavigationEventArgs e)
+        {
+            foreach (var page in ((PoppedToRootEventArgs)e).PoppedPages)
+                JalrotraNavigationPage_Popped(sender, new NavigationEventArgs(page));
         }
 
         private void JalrotraNavigationPage_Popped(object sender, NavigationEventArgs e)
