@@ -72,7 +72,7 @@ namespace ZalviRen.VLP.Tests
         }
 
         /// <summary>Signs in, opens the light settings of the dimming wall sensor.</summary>
-        static AppSession OpenLightSettings(IDictionary<string, string> env = null)
+        internal static AppSession OpenLightSettings(IDictionary<string, string> env = null)
         {
             var app = AppSession.Start(AppSession.NewHome(), env);
             app.SignIn("alice");
@@ -80,7 +80,8 @@ namespace ZalviRen.VLP.Tests
             return app;
         }
 
-        static void SendProfile(AppSession app)
+        /// <summary>PIN 123, time delay 5 min, high trim 70, then Start: the push page.</summary>
+        internal static void StartProfile(AppSession app)
         {
             app.Do("set 1 123");
             app.Do("set 3 on");
@@ -88,6 +89,11 @@ namespace ZalviRen.VLP.Tests
             app.Do("set 5 on");
             app.Do("set 5 70");
             app.Do("tap Start");
+        }
+
+        static void SendProfile(AppSession app)
+        {
+            StartProfile(app);
             app.Do("tap Send");
         }
 

@@ -17,15 +17,8 @@ namespace ZalviRen.VLP.Tests
         /// </summary>
         internal static AppSession SaveOffice()
         {
-            var app = AppSession.Start();
-            app.SignIn("alice");
-            app.Do("tap Wall mount dimming");
-            app.Do("set 1 123");
-            app.Do("set 3 on");
-            app.Do("set 3 5 min");
-            app.Do("set 5 on");
-            app.Do("set 5 70");
-            app.Do("tap Start");
+            var app = LightTests.OpenLightSettings();
+            LightTests.StartProfile(app);
             Assert.Contains("[" + Localization.Save + "] (disabled)", app.Do("tap " + Localization.SaveProfile));
             app.Do("set 1 Office");
             app.Do("tap " + Localization.Save);
