@@ -2,6 +2,7 @@
 // handler pipeline, the signed-in MobileServiceUser, LoginAsync and the exception the app catches.
 // The pipeline ends in the in-process backend stand-in (ZalviRen.Backend.BackendServer), not the network.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Net.Http;
 using System.Text;
@@ -20,12 +21,12 @@ namespace Microsoft.WindowsAzure.MobileServices
 
     public class MobileServiceUser
     {
+        /// <summary>
+        /// The user id is not kept: requests carry only the session token, and nothing reads the id back.
+        /// </summary>
         public MobileServiceUser(string userId)
         {
-            UserId = userId;
         }
-
-        public string UserId { get; set; }
 
         /// <summary>
         /// Sent as X-ZUMO-AUTH with every request the client makes.
@@ -35,14 +36,11 @@ namespace Microsoft.WindowsAzure.MobileServices
 
     public class MobileServiceInvalidOperationException : InvalidOperationException
     {
-        public MobileServiceInvalidOperationException(string message, HttpRequestMessage request, HttpResponseMessage response)
+        public MobileServiceInvalidOperationException(string message, HttpResponseMessage response)
             : base(message)
         {
-            Request = request;
             Response = response;
         }
-
-        public HttpRequestMessage Request { get; }
 
         public HttpResponseMessage Response { get; }
     }
@@ -120,7 +118,7 @@ namespace Microsoft.WindowsAzure.MobileServices
             if (!response.IsSuccessStatusCode)
             {
                 string message = string.IsNullOrEmpty(text) ? response.ReasonPhrase : (string)ParseJson(text)["error"];
-                throw new MobileServiceInvalidOperationException(message ?? response.StatusCode.ToString(), request, response);
+                throw new MobileServiceInvalidOperationException(message ?? response.StatusCode.ToString(), response);
             }
             return string.IsNullOrEmpty(text) ? null : ParseJson(text);
         }
@@ -134,6 +132,14 @@ namespace Microsoft.WindowsAzure.MobileServices
             {
                 return JToken.ReadFrom(reader);
             }
+        }
+
+        /// <summary>
+        /// A timestamp as kept in rows and pull marks (updatedAt), read the same on any culture.
+        /// </summary>
+        internal static DateTimeOffset ParseTime(string value)
+        {
+            return DateTimeOffset.Parse(value, CultureInfo.InvariantCulture);
         }
     }
 }

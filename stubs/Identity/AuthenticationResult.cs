@@ -6,7 +6,6 @@ namespace Microsoft.Identity.Client
     public class AuthenticationResult
     {
         public string AccessToken { get; internal set; }
-        public string IdToken { get; internal set; }
         public string UniqueId { get; internal set; }
         public DateTimeOffset ExpiresOn { get; internal set; }
         public IAccount Account { get; internal set; }

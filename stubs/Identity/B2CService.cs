@@ -3,11 +3,10 @@
 // signed HS256 with the file's tokenSigningKey, which the backend stand-in verifies.
 using System;
 using System.IO;
-using System.Linq;
-using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using ZalviRen.Backend;
 
 namespace Microsoft.Identity.Client
 {
@@ -15,24 +14,14 @@ namespace Microsoft.Identity.Client
     {
         static readonly TimeSpan TokenLifetime = TimeSpan.FromHours(1);
 
-        static JObject ReadData()
-        {
-            string path = Environment.GetEnvironmentVariable("ZALVIREN_BACKEND_DATA");
-            if (string.IsNullOrEmpty(path))
-            {
-                path = Path.Combine(AppContext.BaseDirectory, "backend-data.json");
-            }
-            return JObject.Parse(File.ReadAllText(path));
-        }
-
         /// <summary>
-        /// Tokens for the named account under the given policy, or null when the data file has no
-        /// such account.
+        /// Tokens for the named account, or null when the data file has no such account. The token
+        /// carries only what the backend reads: the account (oid) and when it expires (exp).
         /// </summary>
-        public static AuthenticationResult IssueTokens(string accountName, string policy)
+        public static AuthenticationResult IssueTokens(string accountName)
         {
-            JObject data = ReadData();
-            JObject account = data["accounts"]?.Children<JObject>().FirstOrDefault(a => (string)a["name"] == accountName);
+            JObject data = JObject.Parse(File.ReadAllText(BackendData.DataPath));
+            JObject account = BackendData.FindAccount(data, accountName);
             if (account == null)
             {
                 return null;
@@ -42,11 +31,6 @@ namespace Microsoft.Identity.Client
             JObject claims = new JObject
             {
                 ["oid"] = accountName,
-                ["name"] = account["displayName"],
-                ["given_name"] = account["givenName"],
-                ["family_name"] = account["surname"],
-                ["emails"] = new JArray(account["email"]),
-                ["tfp"] = policy,
                 ["exp"] = expiresOn.ToUnixTimeSeconds()
             };
             string token = Sign(claims, (string)data["tokenSigningKey"]);
@@ -54,7 +38,6 @@ namespace Microsoft.Identity.Client
             return new AuthenticationResult
             {
                 AccessToken = token,
-                IdToken = token,
                 UniqueId = accountName,
                 ExpiresOn = expiresOn,
                 Account = new Account { Username = accountName }
@@ -63,18 +46,9 @@ namespace Microsoft.Identity.Client
 
         static string Sign(JObject claims, string key)
         {
-            string header = Base64Url(Encoding.UTF8.GetBytes("{\"alg\":\"HS256\",\"typ\":\"JWT\"}"));
-            string payload = Base64Url(Encoding.UTF8.GetBytes(claims.ToString(Formatting.None)));
-            using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(key)))
-            {
-                byte[] signature = hmac.ComputeHash(Encoding.ASCII.GetBytes(header + "." + payload));
-                return header + "." + payload + "." + Base64Url(signature);
-            }
-        }
-
-        static string Base64Url(byte[] bytes)
-        {
-            return Convert.ToBase64String(bytes).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+            string header = BackendData.Base64Url(Encoding.UTF8.GetBytes("{\"alg\":\"HS256\",\"typ\":\"JWT\"}"));
+            string payload = BackendData.Base64Url(Encoding.UTF8.GetBytes(claims.ToString(Formatting.None)));
+            return header + "." + payload + "." + BackendData.Base64Url(BackendData.Sign(header + "." + payload, key));
         }
     }
 }

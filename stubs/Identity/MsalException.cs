@@ -1,5 +1,5 @@
-// Stand-in for MSAL's exception family: MsalException with its ErrorCode, the client and service
-// exceptions, and MsalUiRequiredException with its classification.
+// Stand-in for MSAL's exception family: MsalException with its ErrorCode, the service exception,
+// and MsalUiRequiredException with its classification.
 using System;
 
 namespace Microsoft.Identity.Client
@@ -12,11 +12,6 @@ namespace Microsoft.Identity.Client
         {
             ErrorCode = errorCode;
         }
-    }
-
-    public class MsalClientException : MsalException
-    {
-        public MsalClientException(string errorCode, string errorMessage) : base(errorCode, errorMessage) { }
     }
 
     public class MsalServiceException : MsalException

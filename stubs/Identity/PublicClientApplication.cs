@@ -61,7 +61,7 @@ namespace Microsoft.Identity.Client
                 {
                     throw new MsalUiRequiredException("user_null", "No account was passed to AcquireTokenSilent.");
                 }
-                AuthenticationResult result = B2CService.IssueTokens(account.Username, PolicyOf(authority));
+                AuthenticationResult result = B2CService.IssueTokens(account.Username);
                 if (result == null)
                 {
                     throw new MsalUiRequiredException("invalid_grant", "The account " + account.Username + " no longer exists.");

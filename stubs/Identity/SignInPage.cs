@@ -9,14 +9,12 @@ namespace Microsoft.Identity.Client
     class SignInPage : ContentPage
     {
         readonly TaskCompletionSource<AuthenticationResult> completion = new TaskCompletionSource<AuthenticationResult>(TaskCreationOptions.RunContinuationsAsynchronously);
-        readonly string policy;
         readonly Entry accountName = new Entry { Placeholder = "Account name" };
         readonly Label message = new Label { IsVisible = false };
         bool finished;
 
         SignInPage(string policy)
         {
-            this.policy = policy;
             Title = "Sign in";
 
             var signIn = new Button { Text = "Sign in" };
@@ -41,7 +39,7 @@ namespace Microsoft.Identity.Client
 
         void onSignIn()
         {
-            AuthenticationResult result = B2CService.IssueTokens(accountName.Text?.Trim(), policy);
+            AuthenticationResult result = B2CService.IssueTokens(accountName.Text?.Trim());
             if (result == null)
             {
                 message.Text = "We can't seem to find your account.";

@@ -3,7 +3,6 @@
 // are evaluated in memory over the rows read from the store.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Net.Http;
@@ -163,7 +162,7 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
                 foreach (JObject row in rows)
                 {
                     string updatedAt = (string)row["updatedAt"];
-                    if (since == null || ParseTime(updatedAt) > ParseTime(since))
+                    if (since == null || MobileServiceClient.ParseTime(updatedAt) > MobileServiceClient.ParseTime(since))
                     {
                         since = updatedAt;
                     }
@@ -215,11 +214,6 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
         public Task<List<T>> ToListAsync()
         {
             return CreateQuery().ToListAsync();
-        }
-
-        private static DateTimeOffset ParseTime(string value)
-        {
-            return DateTimeOffset.Parse(value, CultureInfo.InvariantCulture);
         }
     }
 }
