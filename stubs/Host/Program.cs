@@ -18,12 +18,7 @@ namespace ZalviRen.Host
 
         public static int Main()
         {
-            MainThread.Crashed += e =>
-            {
-                Console.Error.WriteLine(e);
-                Console.Out.Write("== app crashed: " + e.GetType().Name + ": " + e.Message + " ==\n" + EndOfScreen + "\n");
-                Environment.Exit(1);
-            };
+            MainThread.Crashed += Crash;
             // The app's personal folder (Environment.SpecialFolder.Personal), as a phone has it.
             System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + "/Documents");
             MainThread.Start();
@@ -61,11 +56,17 @@ namespace ZalviRen.Host
             }
             catch (Exception e)
             {
-                Console.Error.WriteLine(e);
-                Console.Out.Write("== app crashed: " + e.GetType().Name + ": " + e.Message + " ==\n" + EndOfScreen + "\n");
-                Environment.Exit(1);
+                Crash(e);
             }
             MainThread.WaitIdle(200, 5000);
+        }
+
+        /// <summary>Reports the app's crash as its last screen and ends the program.</summary>
+        private static void Crash(Exception e)
+        {
+            Console.Error.WriteLine(e);
+            Console.Out.Write("== app crashed: " + e.GetType().Name + ": " + e.Message + " ==\n" + EndOfScreen + "\n");
+            Environment.Exit(1);
         }
 
         private static void Show(string error)

@@ -104,33 +104,16 @@ namespace ZalviRen.Host
 
         private void DrawPage()
         {
-            Page page = Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() ?? Application.Current.MainPage;
-            bool navigationBar = false, menu = false;
-            var toolbar = new List<ToolbarItem>();
-            TabbedPage tabs = null;
-            while (true)
-            {
-                toolbar.AddRange(page.ToolbarItems);
-                if (page is NavigationPage navigation)
-                {
-                    navigationBar = true;
-                    page = navigation.CurrentPage;
-                }
-                else if (page is FlyoutPage flyout)
-                {
-                    menu = flyout.IsPresented;
-                    page = menu ? flyout.Flyout : flyout.Detail;
-                    if (menu)
-                        break;
-                }
-                else if (page is TabbedPage tabbed)
-                {
-                    tabs = tabbed;
-                    page = tabbed.CurrentPage;
-                }
-                else
-                    break;
-            }
+            var pages = PagesOnScreen();
+            // An open side menu is drawn instead of the detail: its page comes right after its FlyoutPage.
+            int menuAt = pages.FindIndex(p => p is FlyoutPage flyout && flyout.IsPresented);
+            bool menu = menuAt >= 0;
+            if (menu)
+                pages = pages.GetRange(0, menuAt + 2);
+            Page page = pages.Last();
+            bool navigationBar = pages.Any(p => p is NavigationPage);
+            var toolbar = pages.SelectMany(p => p.ToolbarItems).ToList();
+            TabbedPage tabs = pages.OfType<TabbedPage>().LastOrDefault();
 
             lines.Add(("== " + Title(page, navigationBar, menu)).TrimEnd() + " ==");
             if (navigationBar && !menu)

@@ -3,6 +3,7 @@
 // a tapped button calls its handler and dismisses the dialog; back cancels it.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
@@ -26,7 +27,6 @@ namespace Android.App
         public const int ButtonNeutral = -3;
 
         public event EventHandler CancelEvent;
-        public event EventHandler DismissEvent;
 
         public bool IsShowing { get; private set; }
 
@@ -44,7 +44,6 @@ namespace Android.App
                 return;
             IsShowing = false;
             PhoneSystem.RemoveWindow(this);
-            DismissEvent?.Invoke(this, EventArgs.Empty);
         }
 
         public void Cancel()
@@ -58,17 +57,7 @@ namespace Android.App
         IReadOnlyList<string> IPhoneWindow.Items => items ?? new string[0];
         EditText IPhoneWindow.Input => view as EditText;
 
-        IReadOnlyList<string> IPhoneWindow.Buttons
-        {
-            get
-            {
-                var texts = new List<string>();
-                foreach (int which in new[] { ButtonNeutral, ButtonNegative, ButtonPositive })
-                    if (buttons.TryGetValue(which, out var b))
-                        texts.Add(b.Text);
-                return texts;
-            }
-        }
+        IReadOnlyList<string> IPhoneWindow.Buttons => buttons.Values.Select(b => b.Text).ToList();
 
         bool IPhoneWindow.Tap(string text)
         {

@@ -40,7 +40,6 @@ namespace Android.Content.PM
 
     public class PackageInfo
     {
-        public string PackageName { get; set; }
         public string VersionName { get; set; }
     }
 
@@ -53,11 +52,9 @@ namespace Android.Content.PM
 
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
         {
-            var root = Manifest.Root;
             return new PackageInfo
             {
-                PackageName = root.Attribute("package")?.Value,
-                VersionName = root.Attribute(XName.Get("versionName", AndroidNs))?.Value
+                VersionName = Manifest.Root.Attribute(XName.Get("versionName", AndroidNs))?.Value
             };
         }
     }

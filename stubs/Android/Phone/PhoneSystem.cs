@@ -58,10 +58,7 @@ namespace ZalviRen.Phone
         {
             var old = CurrentActivity;
             var state = new Bundle();
-            if (old.IsResumed)
-                old.PerformPause();
-            if (old.IsStarted)
-                old.PerformStop();
+            PauseAndStop(old);
             old.PerformSaveInstanceState(state);
             Destroy(old);
             Launch(old.GetType(), state);
@@ -96,10 +93,7 @@ namespace ZalviRen.Phone
         public static void OpenUri(Uri uri)
         {
             OpenedUri = uri.ToString();
-            if (CurrentActivity.IsResumed)
-                CurrentActivity.PerformPause();
-            if (CurrentActivity.IsStarted)
-                CurrentActivity.PerformStop();
+            PauseAndStop(CurrentActivity);
         }
 
         public static void AddWindow(IPhoneWindow window) => windows.Add(window);
@@ -112,14 +106,20 @@ namespace ZalviRen.Phone
             {
                 if (activity.IsDestroyed)
                     return;
-                if (activity.IsResumed)
-                    activity.PerformPause();
-                if (activity.IsStarted)
-                    activity.PerformStop();
+                PauseAndStop(activity);
                 Destroy(activity);
                 if (activity == CurrentActivity)
                     Ended = true;
             });
+        }
+
+        /// <summary>Takes the activity out of the foreground: paused if resumed, stopped if started.</summary>
+        private static void PauseAndStop(Activity activity)
+        {
+            if (activity.IsResumed)
+                activity.PerformPause();
+            if (activity.IsStarted)
+                activity.PerformStop();
         }
 
         private static void Destroy(Activity activity)

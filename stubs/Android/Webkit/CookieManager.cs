@@ -1,6 +1,5 @@
 // Stand-in for Android.Webkit's CookieManager and CookieSyncManager: the phone's web-view cookie
-// store (kept in memory; nothing here loads web pages, so it only ever gets cleared).
-using System.Collections.Generic;
+// store (nothing here loads web pages, so it never holds a cookie and clearing it has nothing to do).
 using Android.Content;
 
 namespace Android.Webkit
@@ -12,30 +11,20 @@ namespace Android.Webkit
 
     public class CookieManager
     {
-        private readonly Dictionary<string, string> cookies = new Dictionary<string, string>();
-        private readonly HashSet<string> sessionCookies = new HashSet<string>();
-
         public static CookieManager Instance { get; } = new CookieManager();
 
+        /// <summary>The callback, if any, hears that no cookie was removed, as the store is empty.</summary>
         public void RemoveAllCookies(IValueCallback callback)
         {
-            bool removed = cookies.Count > 0;
-            cookies.Clear();
-            sessionCookies.Clear();
-            callback?.OnReceiveValue(new Java.Lang.Boolean(removed));
+            callback?.OnReceiveValue(new Java.Lang.Boolean(false));
         }
 
         public void RemoveAllCookie()
         {
-            cookies.Clear();
-            sessionCookies.Clear();
         }
 
         public void RemoveSessionCookie()
         {
-            foreach (var name in sessionCookies)
-                cookies.Remove(name);
-            sessionCookies.Clear();
         }
 
         /// <summary>Writes the store to storage; this store lives in memory only.</summary>

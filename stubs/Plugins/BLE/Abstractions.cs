@@ -9,7 +9,6 @@ namespace Plugin.BLE.Abstractions
 {
     public enum BluetoothState
     {
-        Unknown,
         Unavailable,
         Unauthorized,
         TurningOn,

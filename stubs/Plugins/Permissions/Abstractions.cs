@@ -11,7 +11,6 @@ namespace Plugin.Permissions.Abstractions
     public enum PermissionStatus
     {
         Denied,
-        Granted,
-        Unknown
+        Granted
     }
 }
