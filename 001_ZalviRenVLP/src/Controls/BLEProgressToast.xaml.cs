@@ -42,6 +42,10 @@ namespace ZalviRen.VLP.Controls
             var vm = BindingContext;
             // Only null or a BLEPushProgrammingBaseVM is accepted; any other context throws.
             if (vm != null && !(vm is BLEPushProgrammingBaseVM)) throw new Exception("Wrong view model");
+            if (ViewModel != null)
+            {
+                ViewModel.PropertyChanged -= ViewModel_PropertyChanged;
+            }
             ViewModel = vm as BLEPushProgrammingBaseVM;
             if (ViewModel != null)
             {

@@ -8,6 +8,7 @@ namespace ZalviRen.VLP.Controls
     public partial class BLEProgressView : Grid
     {
         private bool onScreen;
+        private bool animating;
         public BLEProgressView()
         {
             InitializeComponent();
@@ -33,11 +34,18 @@ namespace ZalviRen.VLP.Controls
         {
             // Each pass turns the image another 360 degrees over 1000 ms. Both flags are checked
             // only between passes. With the phone's animations off a pass ends at once, so the
-            // loop would never give the main thread back: then the image stays still.
+            // loop would never give the main thread back: then the image stays still. One loop runs
+            // at a time; a start while it runs leaves it to carry on.
+            if (animating)
+            {
+                return;
+            }
+            animating = true;
             while (onScreen && IsVisible && Xamarin.Forms.Internals.Ticker.Default.SystemEnabled)
             {
                 await loadingView.RelRotateTo(360, 1000);
             }
+            animating = false;
         }
         protected override void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName]string propertyName = null)
         {

@@ -86,7 +86,7 @@ namespace ZalviRen.VLP.Utils
         }
 
         public delegate bool PopToFilter(Page page);
-        public static void PopToAsync(INavigation navigation, PopToFilter filter)
+        public static async Task PopToAsync(INavigation navigation, PopToFilter filter)
         {
             IReadOnlyList<Page> navigationStack = navigation.NavigationStack;
 
@@ -110,7 +110,7 @@ namespace ZalviRen.VLP.Utils
             }
 
             //pop the last page to apply any changes made
-            navigation.PopAsync();
+            await navigation.PopAsync();
         }
 
         public static async Task<bool> RequestPermission(params Permission[] permissions)

@@ -26,18 +26,18 @@ namespace ZalviRen.VLP.ViewModels
                 openAzure(() => DataManager.DefaultManager.AuthenticateSignUpAsync());
             });
 
-            // Built once and reused, so every support tap pushes the same navigation page
-            // instance.
-            var aboutPage = NavigationFactory.CreateAboutPage();
-            var aboutNavigationPage = new JalrotraNavigationPage(aboutPage);
-
-            if(Device.RuntimePlatform == Device.iOS)
-            {
-                JalrotraNavigationPage.SetShowModalBackIcon(aboutPage, true);
-            }
-
             OpenSupport = new Command(() =>
             {
+                // Built anew for every support tap, so a page still on the modal stack is never
+                // pushed again.
+                var aboutPage = NavigationFactory.CreateAboutPage();
+                var aboutNavigationPage = new JalrotraNavigationPage(aboutPage);
+
+                if(Device.RuntimePlatform == Device.iOS)
+                {
+                    JalrotraNavigationPage.SetShowModalBackIcon(aboutPage, true);
+                }
+
                 view.Navigation.PushModalAsync(aboutNavigationPage);
             });
         }

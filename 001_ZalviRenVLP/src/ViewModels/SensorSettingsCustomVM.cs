@@ -299,7 +299,7 @@ namespace ZalviRen.VLP.ViewModels
         {
             get =>
                 sensor.AvailablePhotoCellSetPoints1?.Count > 0
-                    && sensor.AvailablePhotoCellSetPoints2?.Count > 2;
+                    && sensor.AvailablePhotoCellSetPoints2?.Count > 0;
         }
 
         public bool IsAutomaticSetpointCalibrationSupported

@@ -27,13 +27,16 @@ namespace ZalviRen.VLP.Bluetooth.PluginBLE {
         private List<BluetoothLePluginDevice> connectedDevices = new List<BluetoothLePluginDevice>();
 
         public BluetoothLePluginAdapter() {
-            adapter = CrossBluetoothLE.Current.Adapter;
             ble = CrossBluetoothLE.Current;
-            // Scans stop on their own after 20000 ms (20 s).
-            adapter.ScanTimeout = 20000;
-            adapter.DeviceDiscovered += onDeviceDiscovered;
-            adapter.DeviceConnectionLost += onDeviceConnectionLost;
-            ble.StateChanged += onStateChanged;
+            adapter = ble?.Adapter;
+            // Without either singleton nothing is wired up, and IsAvailable reports false.
+            if (adapter != null && ble != null) {
+                // Scans stop on their own after 20000 ms (20 s).
+                adapter.ScanTimeout = 20000;
+                adapter.DeviceDiscovered += onDeviceDiscovered;
+                adapter.DeviceConnectionLost += onDeviceConnectionLost;
+                ble.StateChanged += onStateChanged;
+            }
         }
 
         public IAdapter PluginAdapter {
