@@ -29,8 +29,8 @@ namespace ZalviRen.VLP.Bluetooth.PluginBLE {
         public BluetoothLePluginAdapter() {
             ble = CrossBluetoothLE.Current;
             adapter = ble?.Adapter;
-            // Without either singleton nothing is wired up, and IsAvailable reports false.
-            if (adapter != null && ble != null) {
+            // Without either singleton nothing is wired up.
+            if (IsAvailable) {
                 // Scans stop on their own after 20000 ms (20 s).
                 adapter.ScanTimeout = 20000;
                 adapter.DeviceDiscovered += onDeviceDiscovered;
